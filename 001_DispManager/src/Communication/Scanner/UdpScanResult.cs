@@ -1,0 +1,13 @@
+using Pelmeto.Net.SocketCom.UDP;
+
+namespace DispManager.Communication.Scanner
+{
+    /// <summary>
+    /// Outcome of a UDP scan.
+    /// </summary>
+    internal enum UdpScanResult
+    {
+        Success,
+        Error,
+    }
+}

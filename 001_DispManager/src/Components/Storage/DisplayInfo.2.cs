@@ -1,0 +1,40 @@
+namespace DispManager.Components.Storage
+{
+    /// <summary>
+    /// Broadcast is listed beside the physical links, so a display can be fed from other displays.
+    /// </summary>
+    public enum IOMode
+    {
+        TCP,
+        Serial,
+        Modem,
+        Broadcast
+    }
+
+    public enum DisplayDocType
+    {
+        SX502DefaultDoc,
+        SX502DefBroadcastDoc,
+        XCDispDoc,
+        XCNumDispDoc
+    }
+
+    public enum DisplayColorMode
+    {
+        MultiColor,
+        MonoRed,
+        MonoGreen,
+        MonoYellow,
+        MonoWhite
+    }
+
+    /// <summary>
+    /// noText means neither the online nor the fixed text is shown.
+    /// </summary>
+    public enum TextMode
+    {
+        onlineText,
+        fixedText,
+        noText
+    }
+}

@@ -1,0 +1,42 @@
+namespace DispManager.Dialogs.Data.DisplayProperties
+{
+  using DispManager.Components.Storage;
+  using Pelmeto.SXEditor.View;
+  using Pelmeto.SXEditor.Settings.View.Interfaces;
+  using Pelmeto.SXEditor.Settings.Storage;
+  using Pelmeto.SXEditor.Schemes;
+
+  // ***********************************************************************
+  //
+  public class DisplayPropertiesData
+  {
+    #region -------------------- private data --------------------------------
+
+    /// <summary>
+    /// Both tab data objects are created here and exposed through read-only properties, so callers
+    /// always get the same non-null instances.
+    /// </summary>
+    private DisplayTabData  _dispTabData = new DisplayTabData();
+    private CommunicationTabData  _ComTabData = new CommunicationTabData();
+
+    #endregion // private data
+
+
+    #region -------------------- public properties----------------------------
+
+    // *********************************************************************
+    //
+    public DisplayTabData DispTabData
+    {
+      // No setter: callers change the tab data's contents, never replace the object.
+      get { return _dispTabData;}
+    }
+    // *********************************************************************
+    //
+    public CommunicationTabData ComTabData
+    {
+      get { return _ComTabData; }
+    }
+    #endregion // public properties
+  }
+}

@@ -1,0 +1,11 @@
+namespace Pelmeto.SXEditor.Decorations
+{
+    /// <summary>
+    /// Type of text decoration in the editor.
+    /// </summary>
+    public enum DecorationType
+    {
+        TextColor,
+        Highlight
+    }
+}
