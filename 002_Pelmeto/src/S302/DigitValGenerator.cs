@@ -22,14 +22,14 @@ namespace Pelmeto.S302
             // The array length must equal S302Digit.DigitValSize, or the DigitValue setter throws.
             bool[] digitValue = new bool[System.Enum.GetValues(typeof(Digit7Segment)).Length];
 
-            digitValue[(int)Digit7Segment.ELEM_0_MODE_Bottom] = (bottom == 0) ? false : true; ;
-            digitValue[(int)Digit7Segment.ELEM_6_MODE_Dot] = (dot == 0) ? false : true;
-            digitValue[(int)Digit7Segment.ELEM_3_MODE_LeftDown] = (leftDown == 0) ? false : true; ;
-            digitValue[(int)Digit7Segment.ELEM_1_MODE_LeftUp] = (leftUp == 0) ? false : true;
-            digitValue[(int)Digit7Segment.ELEM_5_MODE_Middle] = (middle == 0) ? false : true; ;
-            digitValue[(int)Digit7Segment.ELEM_4_MODE_RightDown] = (rightDown == 0) ? false : true;
-            digitValue[(int)Digit7Segment.ELEM_2_MODE_RightUp] = (rightUp == 0) ? false : true; ;
-            digitValue[(int)Digit7Segment.ELEM_0_MODE_Top] = (top == 0) ? false : true;
+            digitValue[(int)Digit7Segment.Bottom] = (bottom == 0) ? false : true; ;
+            digitValue[(int)Digit7Segment.Dot] = (dot == 0) ? false : true;
+            digitValue[(int)Digit7Segment.LeftDown] = (leftDown == 0) ? false : true; ;
+            digitValue[(int)Digit7Segment.LeftUp] = (leftUp == 0) ? false : true;
+            digitValue[(int)Digit7Segment.Middle] = (middle == 0) ? false : true; ;
+            digitValue[(int)Digit7Segment.RightDown] = (rightDown == 0) ? false : true;
+            digitValue[(int)Digit7Segment.RightUp] = (rightUp == 0) ? false : true; ;
+            digitValue[(int)Digit7Segment.Top] = (top == 0) ? false : true;
 
             return digitValue;
         }

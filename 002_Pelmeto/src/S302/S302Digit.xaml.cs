@@ -226,7 +226,7 @@ namespace Pelmeto.S302
                 }
              }
             // Dot.
-            if (DigitValue[(int)Digit7Segment.ELEM_6_MODE_Dot])
+            if (DigitValue[(int)Digit7Segment.Dot])
             {
                 this.SetDot();
             }

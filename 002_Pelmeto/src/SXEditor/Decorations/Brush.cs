@@ -4,12 +4,6 @@ using System.Windows.Media;
 
 namespace Pelmeto.SXEditor.Decorations
 {
-    public enum DecorationType
-    {
-        TextColor = 0,
-        Outline
-    }
-
     public abstract class Decoration
     {
         public DecorationType Type { get; set; }

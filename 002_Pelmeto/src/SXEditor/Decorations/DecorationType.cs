@@ -5,7 +5,9 @@ namespace Pelmeto.SXEditor.Decorations
     /// </summary>
     public enum DecorationType
     {
-        TextColor,
-        Highlight
+        TextColor = 0,
+        Highlight,
+        Outline,
+        ForegroundText = TextColor
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Pelmeto.SXTools.Text;
 
 namespace Pelmeto.SXEditor.Decorations
 {
