@@ -11,7 +11,7 @@ using AvalonDock;
 using AvalonDock.Controls;
 using AvalonDock.Layout;
 using AvalonDock.Layout.Serialization;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 
 using Pelmeto.SXDisplay.SX502;
 using DispManager.CmdHandler;
@@ -64,6 +64,9 @@ namespace DispManager
         private BroadcastDispCmdHandler _broadcastDispCmdHandler;
         private AboutCmdHandler _aboutCmdHandler;
         private ExitCmdHandler _exitCmdHandler;
+        private ScanDisplaysCmdHandler _scanDisplaysCmdHandler;
+        private ExtSerPortCmdHandler _extSerPortCmdHandler;
+        private WcfServicePropertiesCmdHandler _wcfServicePropertiesCmdHandler;
 
         public MainWindow()
         {
@@ -278,6 +281,17 @@ namespace DispManager
 
             _fileTimerCmdHandler = new FileTimerCmdHandler(_fileTimer);
             _fileTimerCmdHandler.AddCommandBindings(this);
+
+            _scanDisplaysCmdHandler = new ScanDisplaysCmdHandler();
+            _scanDisplaysCmdHandler.AddCommandBindings(this);
+
+            _extSerPortCmdHandler = new ExtSerPortCmdHandler();
+            _extSerPortCmdHandler.ExtSerPortTarget = new Communication.XC.DIOHandler();
+            _extSerPortCmdHandler.AddCommandBindings(this);
+
+            _wcfServicePropertiesCmdHandler = new WcfServicePropertiesCmdHandler();
+            _wcfServicePropertiesCmdHandler.DockingManager = dockManager;
+            _wcfServicePropertiesCmdHandler.AddCommandBindings(this);
         }
 
         #endregion

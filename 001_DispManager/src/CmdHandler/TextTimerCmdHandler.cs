@@ -67,10 +67,10 @@ namespace DispManager.CmdHandler
             {
                 ITextTimerTarget target = doc as ITextTimerTarget;
                 // Only displays bound to this exact timer instance (reference comparison) and in
-                // asynchronous text mode are offered. Others are skipped silently.
+                // online text mode are offered. Others are skipped silently.
                 if (target != null  &&  target.TextTimer == _textTimer)
                 {
-                    if (doc.DisplayInfo.ViewInfo.TextMode == DisplayTextMode.asynchronous)
+                    if (doc.DisplayInfo.ViewInfo.TextMode == TextMode.onlineText)
                     {
                         dlg.AddDisplay(doc.DisplayInfo);
                     }

@@ -5,7 +5,7 @@ using System.Text;
 using System.Windows.Input;
 using DispManager.Commands;
 using DispManager.Dialogs;
-using Xceed.Wpf.AvalonDock;
+using AvalonDock;
 using System.Threading;
 using System.Resources;
 using DispManager.Displays;

@@ -36,6 +36,11 @@ namespace DispManager.Commands {
     private static RoutedUICommand _activateDocument;
     private static RoutedUICommand _untray;
     private static RoutedUICommand _myCommand;
+    private static RoutedUICommand _scanDisplays;
+    private static RoutedUICommand _wcfServiceProperties;
+    private static RoutedUICommand _switchLanguage;
+    private static RoutedUICommand _okCommand;
+    private static RoutedUICommand _cancelCommand;
 
     /// <summary>
     /// Runs once, before the first access to any command property; a resource base name that does
@@ -79,6 +84,11 @@ namespace DispManager.Commands {
       _untray = new RoutedUICommand(res.GetString("untray_Text"), "Untray", typeof(DispManagerCommands));
       // Unlike the others, this caption is a fixed string and is not looked up in the resources.
       _myCommand = new RoutedUICommand("My Command", "MyCommand", typeof(DispManagerCommands));
+      _scanDisplays = new RoutedUICommand(res.GetString("scanDisplays_Text"), "ScanDisplays", typeof(DispManagerCommands));
+      _wcfServiceProperties = new RoutedUICommand(res.GetString("wcfServiceProperties_Text"), "WcfServiceProperties", typeof(DispManagerCommands));
+      _switchLanguage = new RoutedUICommand(res.GetString("switchLanguage_Text"), "SwitchLanguage", typeof(DispManagerCommands));
+      _okCommand = new RoutedUICommand(res.GetString("ok_Text"), "OkCommand", typeof(DispManagerCommands));
+      _cancelCommand = new RoutedUICommand(res.GetString("cancel_Text"), "CancelCommand", typeof(DispManagerCommands));
     }
 
 
@@ -112,5 +122,10 @@ namespace DispManager.Commands {
     public static RoutedUICommand CurrentOnlineText { get { return _currentOnlineText; } }
     public static RoutedUICommand Untray { get { return _untray; } }
     public static RoutedUICommand MyCommand { get { return _myCommand; } }
+    public static RoutedUICommand ScanDisplays { get { return _scanDisplays; } }
+    public static RoutedUICommand WcfServiceProperties { get { return _wcfServiceProperties; } }
+    public static RoutedUICommand SwitchLanguage { get { return _switchLanguage; } }
+    public static RoutedUICommand OkCommand { get { return _okCommand; } }
+    public static RoutedUICommand CancelCommand { get { return _cancelCommand; } }
   }
 }

@@ -500,6 +500,7 @@ namespace DispManager.Communication
 					{
 						_toutTimer.Dispose();
 					}
+					_disposed = true;
 				}
 			}
 		}

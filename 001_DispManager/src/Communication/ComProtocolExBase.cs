@@ -390,7 +390,7 @@ namespace DispManager.Communication
         protected TransferResult EvaluateComChannelResult(ComJobDispatcher comJobDispatcher)
         {
             // Any error kind outside the four mapped ones throws instead of returning a result.
-            if (comJobDispatcher.Error == ComJobError.Success)
+            if (comJobDispatcher.Error == ComJobError.OK)
                 return TransferResult.Success;
             else if (comJobDispatcher.Error == ComJobError.AbortedErr)
                 return TransferResult.ExtAborted;

@@ -138,7 +138,7 @@ namespace DispManager.Communication
         {
             // On any channel error the result mapped by the base is kept and the response is not
             // inspected.
-            if (ComChannels[0].Error != ComJobError.Success)
+            if (ComChannels[0].Error != ComJobError.OK)
                 return;
 
             if (this.TransferMode == TransferMode.Send)

@@ -129,7 +129,7 @@ namespace DispManager.Communication
         /// </summary>
         protected override void ComJobDispatcher_FinishedHook(object sender)
         {
-            if (ComChannels[0].Error != Communication.ComChannelErrorStatus.ErrNone)
+            if (ComChannels[0].Error != ComJobError.OK)
             {
                 return;
             }

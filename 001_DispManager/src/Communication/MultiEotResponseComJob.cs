@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO.Ports;
 
-using DispManager.Communication.Connections;
-using PelmetoCtrl1.Connections;
-
 namespace DispManager.Communication
 {
     /// <summary>

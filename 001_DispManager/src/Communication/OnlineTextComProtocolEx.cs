@@ -89,7 +89,7 @@ namespace DispManager.Communication
         protected override void ComJobDispatcher_FinishedHook(Object sender)
         {
             // Result is only set on success; otherwise it keeps whatever value it had.
-            if (ComChannels[0].Error == Pelmeto.SXComponents.Serial.SerialProtocolError.NoError)
+            if (ComChannels[0].Error == ComJobError.OK)
             {
                 Result = TransferResult.Success;
             }

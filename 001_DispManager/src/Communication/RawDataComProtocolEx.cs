@@ -90,8 +90,8 @@ namespace DispManager.Communication
         protected override void ComJobDispatcher_FinishedHook(object sender)
         {
             // Primäraussage reicht in diese Richtung.
-            if(ComChannels[0].Result.Code == ComJobResultCode.Success)
-                Result = new TransferResult(TransferResultCode.Success, "");
+            if(ComChannels[0].Error == ComJobError.OK)
+                Result = TransferResult.Success;
         }
 
 

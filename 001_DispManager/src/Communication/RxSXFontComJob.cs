@@ -1,6 +1,5 @@
 using System;
 using Pelmeto.SXTools.Fonts;
-using Pelmeto.SXTools.Fonts.CharacterSetImport;
 using Pelmeto.SXTools;
 
 namespace DispManager.Communication
@@ -38,9 +37,9 @@ namespace DispManager.Communication
                         if (RxHeader() == true)
                         {
                             _rxState = RxState.RxData;
+                            // The rest may have come with the header.
+                            return (Response.Length >= _bytesToRx);
                         }
-                        // Even after the header is read this returns false, so the length check
-                        // runs on the next call.
                         return false;
                     }
                     catch (ArgumentException)

@@ -136,7 +136,7 @@ namespace DispManager.Communication
         protected override void ComJobDispatcher_FinishedHook(object sender)
         {
             // On a channel error this hook leaves Result untouched.
-            if (ComChannels[0].Error != Communication.ComChannelErrorStatus.ErrNone)
+            if (ComChannels[0].Error != ComJobError.OK)
             {
                 return;
             }

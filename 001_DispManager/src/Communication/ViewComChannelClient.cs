@@ -185,6 +185,20 @@ namespace DispManager.Communication {
          }
       }
 
+      /// <summary>
+      /// Connects every key in turn. Returns true if all connected; the descriptions of the
+      /// channels that failed are handed back.
+      /// </summary>
+      public bool Connect(int[] comChannelKeys, out List<string> failedComDescriptions) {
+         failedComDescriptions = new List<string>();
+         foreach (int key in comChannelKeys) {
+            if (!Connect(key)) {
+               failedComDescriptions.Add(GetComChannelDescription(key));
+            }
+         }
+         return failedComDescriptions.Count == 0;
+      }
+
 
       public void ConnectAsync(int comChannelKey, bool enableConnectDlg) {
          // show ConnectDlg

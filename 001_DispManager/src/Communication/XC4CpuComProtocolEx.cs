@@ -113,7 +113,7 @@ namespace DispManager.Communication
                 (object sender)
 		{
 			// check for error 
-			if (ComChannels[0].Error != ComError.NoError)
+			if (ComChannels[0].Error != ComJobError.OK)
             {
                 // After a channel error the jobs may have no complete replies, so validation is
                 // skipped and Result is left unchanged.

@@ -80,6 +80,13 @@ namespace DispManager.Components
             brightnessTimerTarget.BrightnessTimer = BrightnessTimer;
          }
 
+         // The numeric XC display takes the brightness timer as a client.
+         IBrightnessTimerClient brightnessTimerClient = retVal as IBrightnessTimerClient;
+         if (brightnessTimerClient != null)
+         {
+            brightnessTimerClient.BrightnessTimer = BrightnessTimer;
+         }
+
          // FileTimer is not checked in CheckComponents, so a display that implements
          // IFileTimerTarget can receive null here.
          IFileTimerTarget fileTimerTarget = retVal as IFileTimerTarget;
@@ -121,7 +128,7 @@ namespace DispManager.Components
          }
          else if (dispDocType == DispManager.Components.Storage.DisplayDocType.XCNumDispDoc)
          {
-            DisplayDoc retVal = new XCNumDispDoc();
+            DisplayDoc retVal = new MyXCNumDispDoc();
             retVal.ComChannelClient = new DispManager.Communication.ViewComChannelClient(this.ComChannelManager);
 
             return retVal;

@@ -60,7 +60,7 @@ namespace DispManager.Components
                 return;
             }
 
-            if (added.DisplayInfo.ViewInfo.TextMode != DisplayTextModes.Online)
+            if (added.DisplayInfo.ViewInfo.TextMode != TextMode.onlineText)
                 return;
             // Modem displays are not connected here.
             if ((added.DisplayInfo.ComInfo.IOMode == IOMode.Modem))
@@ -334,7 +334,7 @@ namespace DispManager.Components
             {
                 DisplayDoc displayDoc = doc as DisplayDoc;
                 if ((displayDoc != null) &&
-                    (displayDoc.DisplayInfo.ViewInfo.TextMode == DisplayTextModes.Online) &&
+                    (displayDoc.DisplayInfo.ViewInfo.TextMode == TextMode.onlineText) &&
                     (displayDoc.DisplayInfo.ComInfo.IOMode != IOMode.Modem))
                 {
                     ViewComChannelClient client = displayDoc.ComChannelClient;

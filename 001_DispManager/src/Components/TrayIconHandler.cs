@@ -3,7 +3,7 @@ using System.Resources;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using DispManager.Commands;
 using DispManager.TrayIcon;
 

@@ -1,12 +1,13 @@
 namespace DispManager.Components
 {
+    using DispManager.Components.DispCreation;
     using DispManager.Components.Storage;
     using System;
 
     /// <summary>
     /// Builds the default DisplayInfo for the XC numeric display document type.
     /// </summary>
-    internal class XCNumDispInfoCreator : DefDispInfoCreator
+    internal class XCNumDispInfoCreator : DispInfoCreator
     {
         protected override DisplayInfo CreateDispInfo(DisplayDocType dispDoc)
         {

@@ -5,7 +5,6 @@ namespace DispManager.Dialogs
   using System.Windows;
   using System.Windows.Controls;
   using System.Windows.Input;
-  using Data = DispManager.Dialogs.Data;
   
 
   public partial class BroadcastDisplaysDlg
@@ -17,7 +16,7 @@ namespace DispManager.Dialogs
     {
       InitializeComponent();
 
-      // The bindings for BroadcastDisplays and BroadcastClients resolve against this data object.
+      // The bindings for the display and client views resolve against this data object.
       DataContext = _myData;
     }
     // *********************************************************************

@@ -8,7 +8,6 @@ using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using System.Windows.Automation.Peers;
 
-using DispManager.Resources.LanguageResources.Local.ManualDlg;
 using DispManager.Components.Helper;
 
 namespace DispManager.Dialogs

@@ -1,5 +1,4 @@
 using DispManager.Communication;
-using DispManager.Communication.Helpers;
 using DispManager.Components.Storage;
 using Pelmeto.SXTools.Fonts;
 using System;
@@ -22,7 +21,7 @@ namespace DispManager.Displays
 		/// <summary>
 		/// Gets or sets the com channel client
 		/// </summary>
-		public ViewComChannelClient ComChannelClient
+		public override ViewComChannelClient ComChannelClient
 		{
 			
 			get { return _comChannelClient; }
@@ -54,7 +53,7 @@ namespace DispManager.Displays
 		/// <summary>
 		/// Gets or sets the list of com channel keys
 		/// </summary>
-		public virtual List<int> ComChannelKeys
+		public override List<int> ComChannelKeys
 		{
 			get { return _comChannelKeys; }
 			protected set { _comChannelKeys = value; }
@@ -62,17 +61,12 @@ namespace DispManager.Displays
 		private List<int> _comChannelKeys = new List<int>();
 
 		/// <summary>
-		/// Keys have to exist before InitComChannel, which reads _comChannelKeys[0]. An empty list
-		/// there throws ArgumentOutOfRangeException.
+		/// DisplayDoc.Init fills the keys before InitComChannel, which reads _comChannelKeys[0]. An
+		/// empty list there throws ArgumentOutOfRangeException.
 		/// </summary>
 		public override void Init()
 		{
 			base.Init();
-			InitComChannelKeys();
-			if (ComChannelClient != null)
-			{
-				InitComChannel();
-			}
 		}
 
 		protected override void DisplayInfoHook(DisplayInfo dispInfo)
@@ -83,7 +77,7 @@ namespace DispManager.Displays
 			}
 		}
 
-		protected virtual void InitComChannelKeys()
+		protected override void InitComChannelKeys()
 		{
 			throw new NotImplementedException("InitComChannelKeys has to be overridden");
 		}
@@ -93,7 +87,7 @@ namespace DispManager.Displays
 		/// only. Broadcast registers nothing. Any mode not listed, including
 		/// SpecificDispDataService, throws.
 		/// </summary>
-		protected virtual void InitComChannel()
+		protected override void InitComChannel()
 		{
 			if (DisplayInfo.ComInfo.IOMode == IOMode.Serial)
 			{
@@ -139,7 +133,7 @@ namespace DispManager.Displays
 		/// Runs both on client replacement and on Close. Every key in _comChannelKeys is released,
 		/// not only the first one.
 		/// </summary>
-		protected void CleanUpComChannelClient()
+		protected override void CleanUpComChannelClient()
 		{
 			if (ComChannelClient != null)
 			{
@@ -162,7 +156,7 @@ namespace DispManager.Displays
 		/// </summary>
 		/// <param name="sender">The sender.</param>
 		/// <param name="e">The <see cref="ConnectionStateEventArgs" /> instance containing the event data.</param>
-		protected virtual void HandleConnectionStateChanged(object sender, ConnectionStateEventArgs e)
+		protected override void HandleConnectionStateChanged(object sender, ConnectionStateEventArgs e)
 		{
 			// One disconnected channel marks the whole document as disconnected.
 			if (e.Connected == false)
@@ -191,7 +185,7 @@ namespace DispManager.Displays
 		/// </summary>
 		/// <param name="sender">The sender.</param>
 		/// <param name="e">The <see cref="TransmissionCompletedEventArgs" /> instance containing the event data.</param>
-		protected virtual void HandleTransmissionCompleted(object sender, TransmissionCompletedEventArgs e)
+		protected override void HandleTransmissionCompleted(object sender, TransmissionCompletedEventArgs e)
 		{
 			ProcessComResponse(e.ComProtocol);
 		}
@@ -213,7 +207,7 @@ namespace DispManager.Displays
 		/// Processes a com response.
 		/// This default function has to be overridden
 		/// </summary>
-		protected virtual void ProcessComResponse(IComProtocolEx comProtocol)
+		protected override void ProcessComResponse(IComProtocolEx comProtocol)
 		{
 			//do nothing
 		}
@@ -224,7 +218,7 @@ namespace DispManager.Displays
 		/// <param name="data">The data.</param>
 		/// <param name="adr">The adr.</param>
 		/// <param name="comChannelKey">The com channel key.</param>
-		protected virtual void SendData(string data, string adr, int comChannelKey)
+		protected override void SendData(string data, string adr, int comChannelKey)
 		{
 			if (data == null) { throw new ArgumentNullException("data"); }
 			if (adr == null) { throw new ArgumentNullException("adr"); }
@@ -277,7 +271,7 @@ namespace DispManager.Displays
 		/// <param name="textList">The text list.</param>
 		/// <param name="adr">The adr.</param>
 		/// <param name="comChannelKey">The com channel key.</param>
-		protected virtual void SendFixText(List<string> textList, string adr, int comChannelKey)
+		protected override void SendFixText(List<string> textList, string adr, int comChannelKey)
 		{
 			if (textList == null) { throw new ArgumentNullException("textList"); }
 			if (adr == null) { throw new ArgumentNullException("adr"); }
@@ -295,7 +289,7 @@ namespace DispManager.Displays
 		/// </summary>
 		/// <param name="adr">The adr.</param>
 		/// <param name="comChannelKey">The com channel key.</param>
-		protected virtual void ReceiveFixText(string adr, int comChannelKey)
+		protected override void ReceiveFixText(string adr, int comChannelKey)
 		{
 			if (adr == null) { throw new ArgumentNullException("adr"); }
 			FixTextComProtocolEx comProtocol = new FixTextComProtocolEx();
@@ -311,7 +305,7 @@ namespace DispManager.Displays
 		/// <param name="sxcharSet">The SX character set.</param>
 		/// <param name="adr">The adr.</param>
 		/// <param name="comChannelKey">The com channel key.</param>
-		protected virtual void SendSXFont(SXCharacterSet sxcharSet, string adr, int comChannelKey)
+		protected override void SendSXFont(SXCharacterSet sxcharSet, string adr, int comChannelKey)
 		{
 			if (sxcharSet == null) { throw new ArgumentNullException("sxcharSet"); }
 			if (adr == null) { throw new ArgumentNullException("adr"); }
@@ -342,7 +336,7 @@ namespace DispManager.Displays
 		/// <param name="sxUserFont">The SX user font.</param>
 		/// <param name="adr">The adr.</param>
 		/// <param name="comChannelKey">The com channel key.</param>
-		protected virtual void ReceiveSXFont(FontHeight sxUserFont, string adr, int comChannelKey)
+		protected override void ReceiveSXFont(FontHeight sxUserFont, string adr, int comChannelKey)
 		{
 			if (adr == null) { throw new ArgumentNullException("adr"); }
 			SXFontComProtocolEx comProtocol = new SXFontComProtocolEx();

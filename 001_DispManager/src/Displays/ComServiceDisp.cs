@@ -1,7 +1,5 @@
 using DispManager.Communication;
-using DispManager.Communication.Helpers;
 using DispManager.Communication.WcfGeneralDispDataClient.Specific;
-using DispManager.Components.App;
 using DispManager.Components.Storage;
 using DispManager.Dialogs;
 using DispManager.Displays.Interfaces;
@@ -94,6 +92,13 @@ namespace DispManager.Displays
 		public override void Init()
 		{
 			base.Init();
+		}
+
+		/// <summary>
+		/// The service client is no com channel, so there are no keys.
+		/// </summary>
+		protected override void InitComChannelKeys()
+		{
 		}
 
 		private void HandleClientWriteDone(object sender, WriteDoneEventArgs e)
@@ -340,6 +345,11 @@ namespace DispManager.Displays
 			throw new InvalidOperationException();
 		}
 
+		public void Connect()
+		{
+			ConnectAsync();
+		}
+
 		public virtual void ConnectAsync()
 		{
 			_connectingInProgress = true;
@@ -349,7 +359,7 @@ namespace DispManager.Displays
 			ServiceClient.ConnectAsync();
 		}
 
-		public virtual bool Connect(out List<string> failedComDescriptions)
+		public override bool Connect(out List<string> failedComDescriptions)
 		{
 			failedComDescriptions = new List<string>();
 			string errMsg;
@@ -388,7 +398,7 @@ namespace DispManager.Displays
 
 		public virtual bool CanReceive { get { return false; } }
 
-		public virtual IOMode ComMode { get { return DisplayInfo.ComInfo.IOMode; } }
+		public override IOMode ComMode { get { return DisplayInfo.ComInfo.IOMode; } }
 
 		#endregion
 	}

@@ -23,6 +23,7 @@ namespace DispManager.Displays
     private ViewComChannelClient _comChannelClient;
     private List<int> _comChannelKeys = new List<int>();
     protected static ResourceManager _res = new ResourceManager("DispManager.Resources.LanguageResources.Local.DisplayDocRes", typeof(App).Assembly);
+    protected static ResourceManager _resDisplayDoc = _res;
     public DisplayDoc()
       : base()
     {
@@ -41,11 +42,12 @@ namespace DispManager.Displays
       {
         _displayInfo = value;
         DocName = _displayInfo.Name;
-        DocumentVM = new DocumentVM(_displayInfo);
+        DocumentVM = CreateDocumentVM();
         if (ComChannelClient != null)
         {
           ComChannelClient.ClientName = _displayInfo.Name;
         }
+        DisplayInfoHook(_displayInfo);
       }
     }
     public SX502FontDisposer FontDisposer
@@ -53,7 +55,7 @@ namespace DispManager.Displays
       get;
       set;
     }
-    public ViewComChannelClient ComChannelClient
+    public virtual ViewComChannelClient ComChannelClient
     {
       get
       {
@@ -82,6 +84,37 @@ namespace DispManager.Displays
       {
         _comChannelKeys = value;
       }
+    }
+    /// <summary>
+    /// Called when DisplayInfo is set, after DocName and DocumentVM.
+    /// </summary>
+    protected virtual void DisplayInfoHook(DisplayInfo dispInfo)
+    {
+    }
+    /// <summary>
+    /// The view model that DisplayInfo's setter makes the DataContext.
+    /// </summary>
+    protected virtual DocumentVM CreateDocumentVM()
+    {
+      return new DocumentVM(_displayInfo);
+    }
+    /// <summary>
+    /// Told when the main window closes; true lets it close.
+    /// </summary>
+    public virtual bool MainWndClosing()
+    {
+      return true;
+    }
+    public virtual IOMode ComMode
+    {
+      get { return DisplayInfo.ComInfo.IOMode; }
+    }
+    /// <summary>
+    /// Connects every channel key at once and lists the channels that failed.
+    /// </summary>
+    public virtual bool Connect(out List<string> failedComDescriptions)
+    {
+      return ComChannelClient.Connect(ComChannelKeys.ToArray(), out failedComDescriptions);
     }
     public virtual void Init()
     {
@@ -186,7 +219,7 @@ namespace DispManager.Displays
       else
         throw new NotImplementedException("IOMode");
     }
-    protected void CleanUpComChannelClient()
+    protected virtual void CleanUpComChannelClient()
     {
       if (ComChannelClient != null)
       {

@@ -408,6 +408,12 @@ namespace DispManager.Displays {
             }
         }
 
+        string ISXTextDisplay.OnlineText
+        {
+            get { return this.OnlineText[0]; }
+            set { this.OnlineText = new List<string>() { value }; }
+        }
+
         public List<string> FixText
         {
             get { throw new InvalidOperationException(); }
@@ -440,6 +446,11 @@ namespace DispManager.Displays {
         }
         #endregion
         #region IComChannelClient Members
+        public void Connect()
+        {
+            this.ConnectAsync();
+        }
+
         public void ConnectAsync()
         {
             // A second call while connecting does nothing.
@@ -451,7 +462,7 @@ namespace DispManager.Displays {
             this.ComChannelClient.ConnectAsync(this.ComChannelKeys.ToArray());
         }
 
-        public bool Connect(out List<string> failedComDescriptions)
+        public override bool Connect(out List<string> failedComDescriptions)
         {
             return this.ComChannelClient.Connect(this.ComChannelKeys.ToArray(), out failedComDescriptions);
         }
@@ -486,7 +497,7 @@ namespace DispManager.Displays {
             get { return false; }
         }
 
-        public IOMode ComMode
+        public override IOMode ComMode
         {
             get { return this.DisplayInfo.ComInfo.IOMode; }
         }
@@ -589,7 +600,7 @@ namespace DispManager.Displays {
 
         private void HandleTextTimerShowText(object sender, ShowTextEventArgs e)
         {
-            OnlineTextTimerItem item = e.Item as OnlineTextTimerItem;
+            TextTimerItem item = e.Item;
 
             if (item == null)
             {
@@ -831,7 +842,7 @@ namespace DispManager.Displays {
         private void ProcessSXFont(SXFontComProtocolEx comProtocol)
         {
             // Only a successful receive raises FontReceived. Sends and errors are ignored.
-            if (comProtocol.Result.Code == ResultCode.NoError)
+            if (comProtocol.Result == TransferResult.Success)
             {
                 if (comProtocol.TransferMode == TransferMode.Receive)
                 {

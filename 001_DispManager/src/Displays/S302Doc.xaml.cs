@@ -25,6 +25,7 @@ namespace DispManager.Displays
 		public S302Doc()
 		{		
       this.InitializeComponent();
+      this.dispS302.CtrlUnit = new Pelmeto.S302.S302CtrlUnit();
 
       Pelmeto.S302.S302CtrlUnit s302Ctrl = this.dispS302.CtrlUnit as
         Pelmeto.S302.S302CtrlUnit;

@@ -9,7 +9,6 @@ namespace DispManager.Displays
     using DispManager.Components.Storage;
     using Pelmeto.SXDisplay.SX502;
     using Pelmeto.SXTools.Fonts;
-    using Pelmeto.SXTools.UserFonts;
     using DispManager.Displays.Components;
     using DispManager.Displays.Helper;
     using DispManager.Displays.Interfaces;
@@ -149,8 +148,8 @@ namespace DispManager.Displays
         #region Event-Handler
         private void HandleUpdateCustomMacros(object sender, EventArgs e)
         {
-            StringBuilder text = _sx502CpuVirtual.PageTextCommand;
-            StringBuilder varTxt = _sx502CpuVirtual.PageVariables;
+            string text = _sx502CpuVirtual.PageTextCommand;
+            string varTxt = _sx502CpuVirtual.PageVariables;
         }
 
         private void HandleAutoPagingChanged(object source, AutoPagingEventArgs e)

@@ -757,8 +757,8 @@ namespace DispManager.Displays
         }
 
         /// <summary>
-        /// Online text and Ethernet responses are accepted without further handling. Any protocol
-        /// type not listed throws.
+        /// Online text responses are accepted without further handling. Any protocol type not
+        /// listed throws.
         /// </summary>
         protected override void ProcessComResponse(IComProtocolEx comProtocol)
         {
@@ -770,8 +770,6 @@ namespace DispManager.Displays
                 ProcessSXFont(comProtocol as SXFontComProtocolEx);
             else if (comProtocol is XC4CpuComProtocolEx)
                 ProcessXC4CpuResponse(comProtocol as XC4CpuComProtocolEx);
-            else if (comProtocol is XC4EthComProtocolEx)
-                ;
             else if (comProtocol is EchoTextComProtocolEx)
                 ProcessEchoResponse(comProtocol as EchoTextComProtocolEx);
             else if (comProtocol is EchoFixTextComProtocol)
@@ -849,7 +847,7 @@ namespace DispManager.Displays
             //  text transfer actions.
             //  Load the fix text into SXEditEx. Bypass TextListManager!
             //
-            if (comProtocol.Result == ComResult.OK)
+            if (comProtocol.Result == TransferResult.Success)
             {
                 // A send echo also arrives as OK; only a receive replaces the local fixed texts.
                 if (comProtocol.TransferMode != TransferMode.Receive)
@@ -861,7 +859,7 @@ namespace DispManager.Displays
 
         private void ProcessSXFont(SXFontComProtocolEx comProtocol)
         {
-            if (comProtocol.Result == ComResult.OK)
+            if (comProtocol.Result == TransferResult.Success)
             {
                 // Only received fonts are passed on to FontReceived. Fonts that were sent produce
                 // no event.
@@ -889,7 +887,7 @@ namespace DispManager.Displays
             //
             //  Write and display an error log
             //
-            if (comProtocol.Result != ComResult.OK)
+            if (comProtocol.Result != TransferResult.Success)
             {
                 string appPath = DispManager.Components.Helper.MyAssemblyInfo.ProductDataPath();
                 string filePath = appPath + "\\XC4CpuError.log";
@@ -900,7 +898,7 @@ namespace DispManager.Displays
 
         private void ProcessEchoResponse(EchoTextComProtocolEx comProtocol)
         {
-            if (comProtocol.Result == ComResult.OK)
+            if (comProtocol.Result == TransferResult.Success)
             {
                 string msg = this.DisplayInfo.Name + "\r\n" +
                     DisplayDoc._res.GetString("msgDataTransmissionOK");
@@ -923,7 +921,7 @@ namespace DispManager.Displays
 
         private void ProcessEchoFixText(EchoFixTextComProtocol comProtocol)
         {
-            if (comProtocol.Result != ComResult.OK)
+            if (comProtocol.Result != TransferResult.Success)
                 return;
 
             if (comProtocol.TransferMode == TransferMode.Receive)

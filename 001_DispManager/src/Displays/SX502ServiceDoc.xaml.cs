@@ -7,26 +7,19 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 
-using DispManager.Components.Dialog;
 using DispManager.Components.Data;
 using DispManager.Components.DataFileTimer;
 using DispManager.Components.OnlineTextTimer;
 using DispManager.Components.DisplayBrightnessTimer;
-using DispManager.Components.ErrorMessage;
-using DispManager.Components.LogFileWriter;
 using DispManager.Components.Storage;
 using DispManager.Components.ExternalData;
 using DispManager.Communication.WcfGeneralDispDataClient.Specific;
 using DispManager.Displays.Interfaces;
 using DispManager.Displays.EventArguments;
 using DispManager.Displays.Helper;
-using DispManager.Displays.Command;
 using DispManager.Displays.Components;
 using DispManager.ViewModel;
-using DispManager.ViewModel.Command;
 
-using SXSXmlUtilities = DispManager.Helper.SXXmlUtilities;
-using AttributeSet = DispManager.Components.ExternalData.ExtDataSXE.AttributeSet;
 using SubDispInfo = DispManager.Components.Data.TcpConnectionInfo;
 
 using Pelmeto.SXTools.Fonts;
@@ -34,9 +27,6 @@ using Pelmeto.SXDisplay;
 using Pelmeto.SXDisplay.SX502;
 using Pelmeto.SXEditor;
 
-using Resource = DispManager.Properties.DispManagerStrings;
-
-using Hardcodet.Wpf.TaskbarNotification;
 
 namespace DispManager.Displays
 {
@@ -702,6 +692,12 @@ namespace DispManager.Displays
             }
         }
 
+        string ISXTextDisplay.OnlineText
+        {
+            get { return this.OnlineText[0]; }
+            set { this.OnlineText = new List<string>() { value }; }
+        }
+
         /// <summary>
         /// Gets / sets fix text simple text.
         /// </summary>
@@ -896,7 +892,7 @@ namespace DispManager.Displays
 
         private void HandleTextTimerShowText(object sender, ShowTextEventArgs e)
         {
-            OnlineTextTimerItem item = e.Item as OnlineTextTimerItem;
+            TextTimerItem item = e.Item;
             if (item == null)
             {
                 return;

@@ -2,8 +2,6 @@ using System;
 using System.Text;
 
 
-using PelmetoSXControls.MVVM.Controls;
-
 
 namespace DispManager.Displays
 {

@@ -6,7 +6,6 @@ namespace DispManager.Displays {
     /// <summary>
     /// XCDispDoc
     /// </summary>
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
     public partial class XCDispDoc : DispManager.Displays.DisplayDoc, DispManager.Displays.Interfaces.ISXEditDisplay, DispManager.Displays.Interfaces.ISXTextDisplay, DispManager.Displays.Interfaces.IComDocument, DispManager.Displays.Interfaces.ISXUserFontDisplay, DispManager.Displays.Interfaces.ITextTimerTarget, DispManager.Displays.Interfaces.ITcpSubDisplays, DispManager.Displays.Interfaces.IBrightnessTimerTarget, System.Windows.Markup.IComponentConnector {
 
         /// <summary>
@@ -61,63 +60,6 @@ namespace DispManager.Displays {
         private DispManager.Components.OnlineTextTimer.ITextTimer _textTimer;
         
         private DispManager.Components.DisplayBrightnessTimer.IBrightnessTimer _brightnessTimer;
-        
-        #line 37 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-        internal System.Windows.Controls.Image logo;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 39 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-        internal System.Windows.Media.TranslateTransform logoTranslate;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 69 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-        internal Pelmeto.S302.S302Disp numDisp1;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 79 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-        internal Pelmeto.S302.S302Disp numDisp2;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 98 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-        internal Pelmeto.SXDisplay.SXDispEx dispSX502;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 104 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-        internal System.Windows.Controls.TextBlock textBlockLine1;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 108 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-        internal System.Windows.Controls.TextBlock textBlockLine2;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 112 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-        internal Pelmeto.SXEditor.SXEditEx sxEdit;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
 
         /// <summary>
         /// The flag on the main window view model is set as soon as this document is constructed,
@@ -693,7 +635,7 @@ namespace DispManager.Displays {
         /// raise nothing.
         /// </summary>
         private void ProcessSXFont(DispManager.Communication.SXFontComProtocolEx comProtocol) {
-            if (comProtocol.Result == DispManager.Communication.ComResult.Ok) {
+            if (comProtocol.Result == DispManager.Communication.TransferResult.Success) {
                 if (comProtocol.TransferMode != DispManager.Communication.TransferMode.Receive) {
                     return;
                 }
@@ -761,80 +703,6 @@ namespace DispManager.Displays {
             if (numDisp == numDisp2) {
                 numDisp2.CtrlUnit.Command = "$A04$A15$A267";
             }
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "11.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/DispManager;component/displays/xcdispdoc.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "11.0.0.0")]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler) {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        /// <summary>
-        /// Connect
-        /// </summary>
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "11.0.0.0")]
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.logo = ((System.Windows.Controls.Image)(target));
-            return;
-            case 2:
-            this.logoTranslate = ((System.Windows.Media.TranslateTransform)(target));
-            return;
-            case 3:
-            this.numDisp1 = ((Pelmeto.S302.S302Disp)(target));
-            
-            #line 81 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-            this.numDisp1.Click += new System.Windows.RoutedEventHandler(this.NumDispClicked);
-            
-            #line default
-            #line hidden
-            return;
-            case 4:
-            this.numDisp2 = ((Pelmeto.S302.S302Disp)(target));
-            
-            #line 82 "..\..\..\..\..\DispManager\Displays\XCDispDoc.xaml"
-            this.numDisp2.Click += new System.Windows.RoutedEventHandler(this.NumDispClicked);
-            
-            #line default
-            #line hidden
-            return;
-            case 5:
-            this.dispSX502 = ((Pelmeto.SXDisplay.SXDispEx)(target));
-            return;
-            case 6:
-            this.textBlockLine1 = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 7:
-            this.textBlockLine2 = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 8:
-            this.sxEdit = ((Pelmeto.SXEditor.SXEditEx)(target));
-            return;
-            }
-            this._contentLoaded = true;
         }
     }
 }

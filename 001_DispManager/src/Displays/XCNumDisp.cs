@@ -204,6 +204,11 @@ namespace DispManager.Displays
             throw new InvalidOperationException();
         }
 
+        public void Connect()
+        {
+            ConnectAsync();
+        }
+
         public void ConnectAsync()
         {
             // Guards against a second asynchronous connect before the first reports back; the base
@@ -214,7 +219,7 @@ namespace DispManager.Displays
             ComChannelClient.ConnectAsync(ComChannelKeys.ToArray());
         }
 
-        public bool Connect(out List<string> failedComDescriptions)
+        public override bool Connect(out List<string> failedComDescriptions)
         {
             return ComChannelClient.Connect(ComChannelKeys.ToArray(), out failedComDescriptions);
         }
@@ -251,7 +256,7 @@ namespace DispManager.Displays
             get { return false; }
         }
 
-        public IOMode ComMode
+        public override IOMode ComMode
         {
             get { return DisplayInfo.ComInfo.IOMode; }
         }

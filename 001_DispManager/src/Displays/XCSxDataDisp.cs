@@ -173,6 +173,11 @@ namespace DispManager.Displays
             throw new InvalidOperationException();
         }
 
+        public void Connect()
+        {
+            ConnectAsync();
+        }
+
         public void ConnectAsync()
         {
             if (_connectingInProgress) { return; }
@@ -181,7 +186,7 @@ namespace DispManager.Displays
             ComChannelClient.ConnectAsync(ComChannelKeys.ToArray());
         }
 
-        public bool Connect(out List<string> failedComDescriptions)
+        public override bool Connect(out List<string> failedComDescriptions)
         {
             return ComChannelClient.Connect(ComChannelKeys.ToArray(), out failedComDescriptions);
         }
@@ -215,7 +220,7 @@ namespace DispManager.Displays
             get { return false; }
         }
 
-        public IOMode ComMode
+        public override IOMode ComMode
         {
             get { return DisplayInfo.ComInfo.IOMode; }
         }
@@ -275,7 +280,7 @@ namespace DispManager.Displays
 
         private void ProcessEchoResponse(EchoTextComProtocolEx comProtocol) 
         {
-            if (comProtocol.Result.Code == ErrorCode.NONE)
+            if (comProtocol.Result == TransferResult.Success)
             {
                 // Success shows a self-closing modal confirmation for 5 seconds; ShowDialog blocks
                 // until it closes.

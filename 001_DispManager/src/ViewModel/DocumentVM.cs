@@ -3,8 +3,6 @@ namespace DispManager.ViewModel
   using System;
   using System.ComponentModel;
   using DispManager.Components.Storage;
-  using DispManager.Displays.Columns;
-  using Pelmeto.SXEditor.View;
   using DispInterf = DispManager.Displays.Interfaces;
 
 

@@ -11,7 +11,6 @@ using System.Resources;
 using DispManager.Commands;
 using DispManager.Displays;
 using DispManager.ViewModel.EventArguments;
-using DispManager.EventArguments;
 using System.Windows.Controls;
 using DispManager.WizardBase.Command;
 using DispManager.Components;

@@ -33,6 +33,15 @@ namespace DispManager.WizardBase
 			OnPropertyChanged(e);
 		}
 
+		// Sets a backing field and raises PropertyChanged only when the value changes.
+		protected void SetProperty<T>(ref T field, T value, string propertyName)
+		{
+			if(System.Collections.Generic.EqualityComparer<T>.Default.Equals(field, value))
+				return;
+			field = value;
+			RaisePropertyChanged(propertyName);
+		}
+
         // Used to warn against invalid names by rasing an exception in debug mode.
         [Conditional("DEBUG"), DebuggerStepThrough]
         protected void VerifyPropertyName(string propertyName)

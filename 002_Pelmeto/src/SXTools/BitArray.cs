@@ -23,9 +23,10 @@ namespace Pelmeto.SXTools
         /// <param name="numBits">Number of bits.</param>
         public BitArray(int numBits)
         {
-            if (numBits <= 0)
+            // 0 bits is a module without inputs or outputs (e.g. ICP-CON 7051).
+            if (numBits < 0)
             {
-                throw new ArgumentOutOfRangeException("numBits", numBits.ToString(), "numBits must by > 0");
+                throw new ArgumentOutOfRangeException("numBits", numBits.ToString(), "numBits must be >= 0");
             }
 
             // Bits are stored little-endian within each byte, so bit 0 is the lowest bit of byte
@@ -34,6 +35,21 @@ namespace Pelmeto.SXTools
             // 1 byte stores 8 little endian bits...1111 1111 => 255
             _byteArray = new Byte[(_numBits + 7) / 8];
 
+        }
+
+        /// <summary>
+        /// Bool array from packed bytes (bit 0 = lowest bit of byte 0); bits past numBits are dropped.
+        /// </summary>
+        /// <param name="values">Packed bytes, at least (numBits + 7) / 8 of them.</param>
+        /// <param name="numBits">Number of bits.</param>
+        public BitArray(Byte[] values, int numBits)
+            : this(numBits)
+        {
+            if (values == null || values.Length < _byteArray.Length)
+            {
+                throw new ArgumentException("values must hold numBits bits", "values");
+            }
+            Array.Copy(values, _byteArray, _byteArray.Length);
         }
 
 
@@ -110,6 +126,14 @@ namespace Pelmeto.SXTools
             {
                 return _numBits;
             }
+            set
+            {
+                if (value < 0 || value > _byteArray.Length * 8)
+                {
+                    throw new ArgumentOutOfRangeException("value");
+                }
+                _numBits = value;
+            }
         }
 
 
@@ -128,6 +152,21 @@ namespace Pelmeto.SXTools
         }
 
 
+        /// <summary>
+        /// Sets the byte at given byte position. Bit position = byte position * 8.
+        /// </summary>
+        /// <param name="bytePos">Byte position.</param>
+        /// <param name="value">Byte value.</param>
+        public void SetByte(int bytePos, Byte value)
+        {
+            if (bytePos < 0 || bytePos >= _byteArray.Length)
+            {
+                throw new ArgumentOutOfRangeException("bytePos");
+            }
+            _byteArray[bytePos] = value;
+        }
+
+
         #endregion // end of Accessor
 
         #region Methods
@@ -139,6 +178,20 @@ namespace Pelmeto.SXTools
         {
             Array.Clear(_byteArray, 0, _byteArray.Length);
 		}
+
+
+        /// <summary>
+        /// Gets the bits as a bool array of NumBits entries.
+        /// </summary>
+        public Boolean[] ToArray()
+        {
+            Boolean[] bits = new Boolean[_numBits];
+            for (int i = 0; i < _numBits; i++)
+            {
+                bits[i] = this[i];
+            }
+            return bits;
+        }
 
 
        #endregion // End of methods

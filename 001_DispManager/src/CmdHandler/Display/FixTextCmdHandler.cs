@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using DispManager.Displays.Interfaces;
 using DispManager.Commands;
 using DispManager.Dialogs;
-using DispManager.Properties;
 
 namespace DispManager.CmdHandler.Display
 {

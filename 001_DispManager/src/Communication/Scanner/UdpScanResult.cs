@@ -1,5 +1,3 @@
-using Pelmeto.Net.SocketCom.UDP;
-
 namespace DispManager.Communication.Scanner
 {
     /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.ServiceModel;
+using DispDataService;
 using DispDataService.DataContract;
+using DispManager.Services;
 
 namespace DispManager.Communication.WcfGeneralDispDataClient
 {
@@ -112,12 +114,8 @@ namespace DispManager.Communication.WcfGeneralDispDataClient
                 }
 
                 InstanceContext context = new InstanceContext(this);
-                // The binding built here is discarded; the client is configured by the named
-                // endpoint, so BindingInactivityTout and MaxReceivedMessageSize do not reach it
-                // here.
-                this.CreateTcpBinding();
                 EndpointAddress endpoitAdr = new EndpointAddress(string.Format("net.tcp://{0}:{1}/dispdataservice/GeneralDispData", this.HostName, this.Port));
-                this._proxy = new GeneralDispDataClient(context, "EndPoint_NetTcpBinding_IGeneralDispData", endpoitAdr);
+                this._proxy = new GeneralDispDataClient(context, this.CreateTcpBinding(), endpoitAdr);
                 // A new GUID per session gives a unique ID even when several clients share the
                 // same name. Example: "<guid>--Disp-Type-ComChannel-PC1".
                 this.ClientID = Guid.NewGuid().ToString();
@@ -179,9 +177,8 @@ namespace DispManager.Communication.WcfGeneralDispDataClient
             }
 
             InstanceContext context = new InstanceContext(this);
-            this.CreateTcpBinding();
             EndpointAddress endpoitAdr = new EndpointAddress(string.Format("net.tcp://{0}:{1}/dispdataservice/GeneralDispData", this.HostName, this.Port));
-            this._proxy = new GeneralDispDataClient(context, "EndPoint_NetTcpBinding_IGeneralDispData", endpoitAdr);
+            this._proxy = new GeneralDispDataClient(context, this.CreateTcpBinding(), endpoitAdr);
             this.ClientID = Guid.NewGuid().ToString();
 
             if (this.ClientName != null &&
@@ -867,11 +864,18 @@ namespace DispManager.Communication.WcfGeneralDispDataClient
         {
             // The second argument turns on reliable sessions, which is what makes
             // InactivityTimeout take effect.
-            return new NetTcpBinding(SecurityMode.None, true)
+            var binding = new NetTcpBinding(SecurityMode.None, true)
             {
-                ReliableSession = { InactivityTimeout = this.BindingInactivityTout },
                 MaxReceivedMessageSize = this.MaxReceivedMessageSize
             };
+
+            // Mono's NetTcpBinding has no reliable session: ReliableSession is null there.
+            if (binding.ReliableSession != null)
+            {
+                binding.ReliableSession.InactivityTimeout = this.BindingInactivityTout;
+            }
+
+            return binding;
         }
         #endregion
 

@@ -2,7 +2,8 @@ using System;
 using System.ServiceModel;
 using DispDataService.DataContract;
 
-
+namespace DispDataService
+{
 [System.CodeDom.Compiler.GeneratedCode("System.ServiceModel", "4.0.0.0")]
 [ServiceContract(ConfigurationName = "IGeneralDispData", SessionMode = SessionMode.Required, CallbackContract = typeof(IGeneralDispDataCallback))]
 public interface IGeneralDispData
@@ -133,6 +134,7 @@ public interface IGeneralDispDataCallback
     IAsyncResult BeginMetaDataUpdated(string senderClientID, int sequenzNb, RegData data, AsyncCallback callback, object asyncState);
 
     void EndMetaDataUpdated(IAsyncResult result);
+}
 }
 
 namespace DispManager.Communication.WcfGeneralDispDataClient

@@ -14,11 +14,11 @@ namespace DispManager.Components.DispCreation
         protected override DisplayInfo CreateDispInfo(DisplayDocType dispDocType)
         {
             // Überprüfung des Display-Typs
-            if (dispDocType != DisplayDocType.MyXCDispDoc)
+            if (dispDocType != DisplayDocType.MyXCDispDoc && dispDocType != DisplayDocType.XCDispDoc)
                 throw new InvalidOperationException("dispDocType");
 
             // Erzeugung einer passende Display-Informationsträgerklasse
-            return this.CreateDispDoc(DisplayDocType.MyXCDispDoc, "My XC Display");
+            return this.CreateDispDoc(dispDocType, "My XC Display");
         }
 
         /// <summary>

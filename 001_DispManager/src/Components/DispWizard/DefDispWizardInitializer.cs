@@ -1,6 +1,7 @@
 using DispManager.Dialogs.Interfaces;
 using DispManager.DisplayWizard.Data;
 using DispManager.Components.Storage;
+using DispManager.Components.Helper;
 
 namespace DispManager.Components.DispWizard
 {
@@ -35,6 +36,9 @@ namespace DispManager.Components.DispWizard
             dispWizData.ModeTcp = false;
             dispWizData.ModeText = false;
             dispWizData.ModeModem = false;
+            dispWizData.FilePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            dispWizData.FileFilter = PelmetoFiles.DisplayFilter;
+            dispWizData.FileExtension = PelmetoFiles.DisplayExtension;
             //GUI Control
             dispWizData.DispDimensionEnabled = true;
             dispWizData.ColorEnabled = true;

@@ -41,9 +41,9 @@ namespace DispManager.Components.DispWizard
         /// <param name="dispInfo"></param>
         public void ToDisplayInfo(DisplayInfo dispInfo)
         {
-            // DisplayInfo must already be created for MyXCDispDoc; the wizard document type is
-            // copied onto it only afterwards.
-            if (dispInfo.DisplayDoc != DisplayDocType.MyXCDispDoc)
+            // DisplayInfo must already be created for MyXCDispDoc or XCDispDoc; the wizard
+            // document type is copied onto it only afterwards.
+            if (dispInfo.DisplayDoc != DisplayDocType.MyXCDispDoc && dispInfo.DisplayDoc != DisplayDocType.XCDispDoc)
             {
                 throw new InvalidOperationException("Invalid DisplayDoc Type");
             }

@@ -44,9 +44,9 @@ namespace DispManager.Components.DispWizard
             DispWizToSX502DefaultDispInfo convert = new DispWizToSX502DefaultDispInfo(_wizardData);
             convert.ToCommonDisplayInfo(dispInfo); //die communikationsdaten
 
-            // The common step sets SX500Mode for COM and ModemMode for modem. Only COM is accepted
-            // here, and it is then replaced by the service mode.
-            if (dispInfo.ComInfo.IOMode != IOMode.SX500Mode)
+            // The common step sets Serial for COM. Only COM is accepted here, and it is then
+            // replaced by the service mode.
+            if (dispInfo.ComInfo.IOMode != IOMode.Serial)
             {
                 throw new InvalidOperationException("Illegal IOMode");
             }

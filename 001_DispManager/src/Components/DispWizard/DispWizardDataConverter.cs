@@ -1,6 +1,7 @@
 using DispManager.DisplayWizard.Data;
 using DispManager.Components.Storage;
 using DispManager.Components.Interfaces;
+using DispManager.Components.DispCreation;
 
 namespace DispManager.Components.DispWizard
 {
@@ -35,19 +36,19 @@ namespace DispManager.Components.DispWizard
                 throw new System.ArgumentNullException("wizardData");
             }
             this._wizardData = wizardData;
-            DefDispInfoCreator _dispInfoCreator = null;
+            DispInfoCreator _dispInfoCreator = null;
             IDispWizardToDispInfo _dispWizardToDispInfo = null;
             // Each document type pairs a creator, which builds an empty DisplayInfo of that type,
             // with a converter that fills it from the wizard data.
-            if ((this._wizardData.DisplayDoc == DisplayDocType.DefaultDispDoc))
+            if ((this._wizardData.DisplayDoc == DisplayDocType.SX502DefaultDoc))
             {
-                _dispInfoCreator = new DefDispInfoCreator();
+                _dispInfoCreator = new SX502DefDispInfoCreator();
                 _dispWizardToDispInfo = new DispWizToSX502DefaultDispInfo(this._wizardData);
             }
             else if ((this._wizardData.DisplayDoc == DisplayDocType.XCDispDoc))
             {
-                _dispInfoCreator = new XCDispInfoCreator();
-                _dispWizardToDispInfo = new DispWizToXCDispInfo(this._wizardData);
+                _dispInfoCreator = new MyXCDispInfoCreator();
+                _dispWizardToDispInfo = new DispWizToMyXCDispInfo(this._wizardData);
             }
             else if ((this._wizardData.DisplayDoc == DisplayDocType.XCNumDispDoc))
             {

@@ -17,7 +17,13 @@ namespace DispManager.Components.ExternalData {
 			// any load without a null check.
 			Error = "";
 			FilePath = "";
+			Encoding = Encoding.Default;
 		}
+
+		/// <summary>
+		/// Gets or sets the encoding of the file; Encoding.Default, the system ANSI code page, if not set.
+		/// </summary>
+		public Encoding Encoding { get; set; }
 
 		/// <summary>
 		/// Gets the path of the file to be loaded.
@@ -142,9 +148,7 @@ namespace DispManager.Components.ExternalData {
 				// FileShare.Read lets other readers open the file while blocking writers until it
 				// is closed.
 				using(FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read)) {
-					// Encoding.Default is the system ANSI code page, so files in other encodings
-					// may decode wrongly.
-					using(StreamReader reader = new StreamReader(stream, Encoding.Default)) {
+					using(StreamReader reader = new StreamReader(stream, Encoding)) {
 						data = reader.ReadToEnd();
 						reader.Close();
 						stream.Close();

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace DispManager.Components.ExternalData
 {
-    public class ExtDataSX502Parser
+    public class ExtDataSX502Parser : IExtDataParser
     {
         private string _crlf = "\r\n";
         
@@ -12,6 +12,28 @@ namespace DispManager.Components.ExternalData
         /// </summary>
         public ExtDataSX502Parser()
         { 
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the ExtDataSX502Parser class for the given data descriptor
+        /// </summary>
+        /// <param name="dataDescriptor">Describes the parsed data to the receiver</param>
+        public ExtDataSX502Parser(string dataDescriptor)
+        {
+            DataDescriptor = dataDescriptor;
+        }
+
+        public string Error { get; private set; }
+        public string DataDescriptor { get; private set; }
+        public object Data { get; private set; }
+
+        /// <summary>
+        /// Parses the data into <see cref="Data"/>; a text never fails.
+        /// </summary>
+        bool IExtDataParser.Parse(string data)
+        {
+            Data = Parse(data);
+            return true;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using DispManager.Components.Storage;
+using DispManager.Components.DispCreation;
 using DispManager.Dialogs.GroupWizard.Data;
 
 namespace DispManager.Components.GroupWizard
@@ -36,7 +37,7 @@ namespace DispManager.Components.GroupWizard
 
             _wizardData = wizardData;
 
-            DefDispInfoCreator creator = null;
+            DispInfoCreator creator = null;
             Interfaces.IDispWizardToDispInfo converter = null;
             DisplayDocType docType = DisplayDocType.SX502DefaultDoc;
 
@@ -47,7 +48,7 @@ namespace DispManager.Components.GroupWizard
             if (_wizardData.DisplayDoc == DisplayDocType.SX502DefBroadcastDoc)
             {
                 docType = DisplayDocType.SX502DefaultDoc;
-                creator = new DefDispInfoCreator();
+                creator = new SX502DefDispInfoCreator();
                 converter = new GroupWizToSX502DefaultDispInfo(_wizardData);
             }
             else

@@ -1,9 +1,7 @@
 using System;
-using S7DataBase;
 using System.Xml.Serialization;
 using DispManager.Components.Storage;
 using System.IO;
-using DispManager.Components.WebDateTime;
 
 namespace DispManager.Components.OnlineTextTimer {
     [Serializable]
@@ -14,7 +12,7 @@ namespace DispManager.Components.OnlineTextTimer {
         public string TextFile {get;private set;}
         public string TextFileName { get; private set; }
         public OnlineTextTimerItem(string textFile, DateTime time, DateTime date, DisplayInfo dispInfo, DateOpt dateOption, DayOfWeek dayOfWeek)
-            : base(time, date, dispInfo, dateOption,dayOfWeek) {
+            : base(textFile, time, date, dispInfo, dateOption,dayOfWeek) {
                 if (textFile==null)
                     throw new ArgumentNullException("textFile");
                 TextFile=textFile;

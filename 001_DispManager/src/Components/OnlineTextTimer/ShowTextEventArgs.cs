@@ -14,6 +14,10 @@ namespace DispManager.Components.OnlineTextTimer {
 		/// Display id.
 		/// </summary>
 		public DisplayInfo DispInfo { get; private set; }
+		/// <summary>
+		/// The timer item that is due.
+		/// </summary>
+		public TextTimerItem Item { get; private set; }
 
 		/// <summary>
 		/// Initializes a new instance of the ShowTextEventArgs class.
@@ -34,6 +38,13 @@ namespace DispManager.Components.OnlineTextTimer {
 			}
 			DispInfo = dispInfo;
 			TextFile = textFile;
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the ShowTextEventArgs class for a due timer item.
+		/// </summary>
+		public ShowTextEventArgs(TextTimerItem item) : this(item.DispInfo, item.TextFile) {
+			Item = item;
 		}
 	}
 }

@@ -159,8 +159,7 @@ namespace DispManager.Components.OnlineTextTimer
                             // the same second see the item as already run.
                             _timerItem.LastTimerAction = _now;
 
-                            ShowTextEventArgs _showTextEventArgs = new ShowTextEventArgs(
-                                _timerItem.DispInfo, _timerItem.TextFile);
+                            ShowTextEventArgs _showTextEventArgs = new ShowTextEventArgs(_timerItem);
                             this.OnShowText(_showTextEventArgs);
 
                             if (this.RemoveTimerItem(_timerItem) == true)
@@ -199,7 +198,7 @@ namespace DispManager.Components.OnlineTextTimer
             {
                 return (this._dtComparer.CompareTime(item.Time, now) == 0);
             }
-            else if (item.DateOption == DateOpt.SingleDate)
+            else if (item.DateOption == DateOpt.Date)
             {
                 return (this._dtComparer.CompareTime(item.Time, now) == 0 &&
                         this._dtComparer.CompareDate(item.Date, now) == 0);
@@ -222,7 +221,7 @@ namespace DispManager.Components.OnlineTextTimer
         {
             // Daily and day-of-week items stay in the list and fire again. A single-date item is
             // removed after it fires once.
-            if (item.DateOption != DateOpt.SingleDate)
+            if (item.DateOption != DateOpt.Date)
             {
                 return false; // Only Single Date items will be removed after execution
             }

@@ -8,7 +8,12 @@ namespace DispManager.Components.Storage
         TCP,
         Serial,
         Modem,
-        Broadcast
+        Broadcast,
+        SpecificDispDataService,
+        DispDataService,
+        BusMaster,
+        Tcp = TCP,
+        TcpIp = TCP
     }
 
     public enum DisplayDocType
@@ -16,7 +21,10 @@ namespace DispManager.Components.Storage
         SX502DefaultDoc,
         SX502DefBroadcastDoc,
         XCDispDoc,
-        XCNumDispDoc
+        XCNumDispDoc,
+        SX502ServiceDoc,
+        MyXCDispDoc,
+        MyXCNumDispDoc = XCNumDispDoc
     }
 
     public enum DisplayColorMode
@@ -35,6 +43,8 @@ namespace DispManager.Components.Storage
     {
         onlineText,
         fixedText,
-        noText
+        noText,
+        Online = onlineText,
+        OnlineText = onlineText
     }
 }

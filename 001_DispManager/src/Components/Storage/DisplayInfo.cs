@@ -224,6 +224,10 @@ namespace DispManager.Components.Storage
 					_tcpSubComInfo = new List<TcpComInfo>();
 				return _tcpSubComInfo;
 			}
+			set
+			{
+				_tcpSubComInfo = value;
+			}
 		}
         /// <summary>
         /// Gets the broadcast dispids.

@@ -136,5 +136,13 @@ namespace DispManager.Components.Storage
             get { return (bool)this["IsTrayIcon"]; }
             set { this["IsTrayIcon"] = (bool)value; }
         }
+
+        [UserScopedSetting()]
+        [DefaultSettingValue("auto")]
+        public UILang Language
+        {
+            get { return (UILang)this["Language"]; }
+            set { this["Language"] = value; }
+        }
     }
 }

@@ -345,7 +345,7 @@ namespace DispManager.Dialogs.Data
             reader.FirstRowColumnNames = true;
             reader.TreatingDataAsText = true;
             _tableNames = reader.GetTableNames();
-            _dataSet = reader.ReadData(_tableNames);
+            _dataSet = reader.ReadData(_tableNames, null);
         }
 
         private void UpdateTables()

@@ -76,6 +76,8 @@ namespace DispManager.Dialogs.GroupWizard
                 _wizardData.GroupLines = _data.GroupLines;
                 _wizardData.GroupLineChars = _data.GroupLineChars;
                 _wizardData.GroupName = _data.GroupName;
+                // The group's broadcast display goes by the group name (its DisplayInfo.Name).
+                _wizardData.BroadcastDispID = _data.GroupName;
             }
         }
         #endregion

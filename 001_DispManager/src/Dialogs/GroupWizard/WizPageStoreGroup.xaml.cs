@@ -121,6 +121,13 @@ namespace DispManager.Dialogs.GroupWizard
                     // the extension always comes from the wizard data.
                     string name = Path.GetFileNameWithoutExtension(dlg.FileName);
                     _wizardData.GroupName = name;
+                    // The broadcast ID follows the group name, also in the clients chosen before.
+                    foreach (DispManager.Dialogs.Data.BroadcastClientItem client in _wizardData.GroupClients)
+                    {
+                        if (client.BroadcastDispIDs.Remove(_wizardData.BroadcastDispID))
+                            client.BroadcastDispIDs.Add(name);
+                    }
+                    _wizardData.BroadcastDispID = name;
                     string pathName = Path.GetDirectoryName(dlg.FileName);
                     // The path is stored without a trailing separator, which keeps the join in
                     // UpdateWizardData consistent.

@@ -1,4 +1,3 @@
-using DispManager.Dialogs.Data.DisplayDimension;
 using DispManager.WizardBase;
 
 namespace DispManager.DisplayWizard.Data

@@ -20,6 +20,8 @@ namespace DispManager.DisplayWizard.Data
             ModeTextEnabled = true;
             ModeTcpEnabled = true;
             ModeComEnabled = true;
+            // The serial page selects this rate in its list; 0 is not in it and selects nothing.
+            Baudrate = Components.DispCreation.DispInfoCreator.DEF_BAUDRATE;
         }
 
         // ---------------------------------- Properties ---------------------------------
@@ -57,6 +59,11 @@ namespace DispManager.DisplayWizard.Data
         public string DisplayName { get; set; }
 
         /// <summary>
+        /// Die Beschreibung des neuen Displays.
+        /// </summary>
+        public string DisplayDscr { get; set; }
+
+        /// <summary>
         /// Die Dateiendung der neuen Display-Datendatei
         /// </summary>
         public string FileExtension { get; set; }
@@ -87,6 +94,15 @@ namespace DispManager.DisplayWizard.Data
         public bool ColorRed { get; set; }
 
         /// <summary>
+        /// Single coloured display: the converters' name of <see cref="ColorRed"/>.
+        /// </summary>
+        public bool ColorMono
+        {
+            get { return ColorRed; }
+            set { ColorRed = value; }
+        }
+
+        /// <summary>
         /// The serial port baudrate.
         /// </summary>
         public int Baudrate { get; set; }
@@ -105,6 +121,30 @@ namespace DispManager.DisplayWizard.Data
         /// The display is a permanent display.
         /// </summary>
         public bool ModeFix { get; set; }
+
+        /// <summary>
+        /// The initializers' name of <see cref="ModeFix"/>.
+        /// </summary>
+        public bool ModeStatic
+        {
+            get { return ModeFix; }
+            set { ModeFix = value; }
+        }
+
+        /// <summary>
+        /// The display sends its text to broadcast clients.
+        /// </summary>
+        public bool ModeBroadcast { get; set; }
+
+        /// <summary>
+        /// The display receives the text of a broadcast display.
+        /// </summary>
+        public bool ModeBroadcastRcv { get; set; }
+
+        /// <summary>
+        /// The display shows plain text.
+        /// </summary>
+        public bool ModeText { get; set; }
 
         /// <summary>
         /// The communication port is a TCP port.
@@ -141,6 +181,11 @@ namespace DispManager.DisplayWizard.Data
         /// Der Anzeigemodus ist auswählbar
         /// </summary>
         public bool ColorEnabled { get; set; }
+
+        /// <summary>
+        /// Der Datentyp ist auswählbar
+        /// </summary>
+        public bool DataTypeEnabled { get; set; }
 
         /// <summary>
         /// TRUE wenn die Comunikation der Textübertragung möglich ist

@@ -1,8 +1,12 @@
+using System.ComponentModel;
+using System.IO;
+using System.Resources;
+
 namespace DispManager.DisplayWizard.Data {
 	/// <summary>
 	/// Class for data used in Store- and UseLayoutWiz -> Dialog Blocks
 	/// </summary>
-	internal class StoreData : DispManager.WizardBase.WizardDataBase {
+	internal class StoreData : DispManager.WizardBase.WizardDataBase, IDataErrorInfo {
 
 		/// <summary>
 		/// Gets or sets the absolute file path.
@@ -18,6 +22,24 @@ namespace DispManager.DisplayWizard.Data {
 		}
 		private string _filePath;
 
+		/// <summary>
+		/// The path must name an existing folder (read by the path box's ValidatesOnDataErrors).
+		/// </summary>
+		public string this[string columnName] {
+			get {
+				if(columnName != "FilePath") return null;
+				if(string.IsNullOrEmpty(_filePath)) return _res.GetString("msgErrEmptyPath");
+				if(!Directory.Exists(_filePath)) return _res.GetString("msgErrPathNotExistent");
+				return null;
+			}
+		}
+
+		public string Error {
+			get { return this["FilePath"]; }
+		}
+
+		private static ResourceManager _res = new ResourceManager(
+			"DispManager.Resources.LanguageResources.Local.FilePathValidationRuleRes", typeof(StoreData).Assembly);
 	}
 
 }

@@ -145,6 +145,15 @@ namespace DispManager.Displays.Components
       }
     }
 
+    // *********************************************************************
+    /// <summary>
+    /// The handler owns no channel; the document sends the call of the fixed text.
+    /// </summary>
+    void Interf.ISXFixTextDisplay.CallFixText ()
+    {
+      throw new InvalidOperationException();
+    }
+
     #endregion // public methods   
 
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using DispManager.Components.Storage;
 using DispManager.Displays.Components;
 
 namespace DispManager.Displays.Interfaces
@@ -10,7 +12,14 @@ namespace DispManager.Displays.Interfaces
     {
         void Send();
         void Receive();
+        /// <summary>
+        /// Starts connecting; the result arrives as the document's connection state.
+        /// </summary>
         void Connect();
+        /// <summary>
+        /// Connects and waits; lists the channels that failed.
+        /// </summary>
+        bool Connect(out List<string> failedComDescriptions);
         /// <summary>
         /// Passing false keeps the com channel open while the connection is dropped.
         /// </summary>
@@ -23,5 +32,6 @@ namespace DispManager.Displays.Interfaces
         Boolean Connected { get; }
         Boolean CanSend { get; }
         Boolean CanReceive { get; }
+        IOMode ComMode { get; }
     }
 }

@@ -1,19 +1,9 @@
 using Pelmeto.SXDisplay.SX502;
-using Pelmeto.Graph.VectorGraph;
-using Xceed.Wpf.AvalonDock.Layout;
 using DispManager.Components.Logging;
-using Pelmeto.Image.FileCodec;
-using DispManager.Components.Storage.BackupRestore;
 using DispManager.Components.Storage;
-using DispManager.Components.Storage.ISubCom;
 
-using DispManager.Components.DeviceConnection;
 using DispManager.Communication;
-using DispManager.Dialogs.Serial.Settings.IbsMaster.Dr40;
-using DispManager.Components.SubDisplays;
 using DispManager.Communication.WcfGeneralDispDataClient;
-using DispManager.Displays.DispServiceCom;
-using DispManager.Components.Helper.Comparing;
 using DispManager.Components.DataFileTimer;
 using DispManager.Components.DisplayBrightnessTimer;
 using DispManager.Components.OnlineTextTimer;
@@ -41,12 +31,12 @@ namespace DispManager.Displays.Interfaces
         ICustomMacros Macros { get; set; }
     }
 
-    internal interface ITextTimerClient
+    internal interface ITextTimerClient : ITextTimerTarget
     {
         ITextTimer TextTimer { get; set; }
     }
 
-    internal interface IFileTimerClient
+    internal interface IFileTimerClient : IFileTimerTarget
     {
         /// <summary>
         /// A display that a file timer drives, addressed by TargetID.
@@ -58,7 +48,7 @@ namespace DispManager.Displays.Interfaces
     /// <summary>
     /// A display whose brightness a timer controls.
     /// </summary>
-    internal interface IBrightnessTimerClient
+    internal interface IBrightnessTimerClient : IBrightnessTimerTarget
     {
         IBrightnessTimer BrightnessTimer { get; set; }
     }

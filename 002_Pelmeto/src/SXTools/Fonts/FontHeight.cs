@@ -9,6 +9,13 @@ namespace Pelmeto.SXTools.Fonts
     {
         None = 0,
         Half = 1,
-        Full = 2
+        Full = 2,
+        // Other names of Half/Full (user font U1 = 16 rows, U2 = 32 rows)
+        HalfHeight = Half,
+        FullHeight = Full,
+        UserFontHalfHeight = Half,
+        UserFontFullHeight = Full,
+        Height16 = Half,
+        Height32 = Full
     };       
 }

@@ -38,8 +38,8 @@ namespace Pelmeto.SXTools.Fonts
         {
             CharsetHeader sxHeader = _sxCharacterSet.Header;
 
-            // SX font occupy a square with a width the full heigth
-            int height = _sxCharacterSet.Height == FontHeight.Half ? 8 : sxHeader.yPixel;
+            // SX font occupy a square with a width the full heigth: 8 or 16 rows, as SerializeCharMatrix writes them
+            int height = _sxCharacterSet.Height == FontHeight.Half ? 8 : 16;
 
             // convert bit array to bytes
             int charBytesPerColumn = height / 8;

@@ -35,6 +35,7 @@ namespace DispManager.Communication.IcpCon.ET {
             ReconnectWaitTimeMS = 3000;
 
             _tcpCom = new TcpCom();
+            Host = _tcpCom.HostName;
             _tcpCom.ClosedByRemoteStation += HandleClosedByRemoteStation;
 
             // Handlers are wired once here; start and reconnect only reuse these objects.
@@ -45,10 +46,10 @@ namespace DispManager.Communication.IcpCon.ET {
 
             DIOModule = new ETModule7050(12, 6);
             InitCmdGenerator = new InitCmdListDefault{DIOModule = DIOModule};
-            // IO command ids start right after the init list's ids; this reads MaxCmdId before
-            // InitCmdGenerator.CmdList has been generated.
+            // IO command ids start right after the init list's ids, so a late init reply cannot
+            // pass for a poll reply.
             IOCmdGenerator = new CounterLatchHighCmdList {DIOModule = DIOModule,
-                StartCmdId = Convert.ToUInt16(InitCmdGenerator.MaxCmdId + 1)};
+                StartCmdId = Convert.ToUInt16(InitCmdGenerator.StartCmdId + InitCmdGenerator.CmdList.Count)};
         }
 
         public string ID {
@@ -190,6 +191,8 @@ namespace DispManager.Communication.IcpCon.ET {
         private void HandleTransmissionErrorEvent(object sender, EventArgs e) {
             _reconnectInProgress = true;
 
+            // Connect refuses while the broken connection is still held.
+            _tcpCom.Disconnect();
             while (!_tcpCom.Connect()) {
                 _tryReconnectCount++;
 

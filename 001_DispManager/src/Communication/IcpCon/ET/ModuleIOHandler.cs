@@ -40,6 +40,7 @@ namespace DispManager.Communication.IcpCon.ET
         private ICmdListGenerator _initCmdGenerator;
         private ICmdListGenerator _ioCmdGenerator;
 		private IETModule _dioModule;
+		private List<byte> _rxData = new List<byte>();
         #endregion
 
 		#region Constructors
@@ -273,6 +274,7 @@ namespace DispManager.Communication.IcpCon.ET
                     _eotCompleteEvent.Reset();
 
                     _dataReceived = false;
+                    _rxData.Clear();
 
                     byte[] txData = _curCmd.ToArray();
                     ComChannel.TransmitAsync(txData, 0, txData.Length);
@@ -372,23 +374,31 @@ namespace DispManager.Communication.IcpCon.ET
             // reply.
             StopTout();
 
-            byte[] rxData = ComChannel.Read();
+            // A reply may come in several reads; the parts are kept until the whole ADU is there,
+            // and the timeout is armed again to wait for the rest.
+            _rxData.AddRange(ComChannel.Read());
             ResponseADU responseAdu = new ResponseADU();
 
-            using (MemoryStream ms = new MemoryStream(rxData))
+            using (MemoryStream ms = new MemoryStream(_rxData.ToArray()))
             {
                 // Header 7 bytes, use [MBAP/Header].Length to get PDU length
                 if (ms.Length - ms.Position < 7)
+                {
+                    TriggerTout();
                     return;
+                }
 
                 responseAdu.DeserializeHeader(ms);
 
                 // -1 length includes unitID which is already on Header!
-                if (ms.Length - ms.Position >= responseAdu.Header.Length - 1)
-                    responseAdu.DeserializePDU(ms);
-                else
+                if (ms.Length - ms.Position < responseAdu.Header.Length - 1)
+                {
+                    TriggerTout();
                     return;
+                }
+                responseAdu.DeserializePDU(ms);
             }
+            _rxData.Clear();
 
             ResponsePDU responsePdu = responseAdu.PDU;
 

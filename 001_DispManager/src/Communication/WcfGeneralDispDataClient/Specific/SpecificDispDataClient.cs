@@ -394,7 +394,7 @@ namespace DispManager.Communication.WcfGeneralDispDataClient.Specific
                     else
                         res = _proxy.Write(data.Data);
 
-                    if (res != WriteResult.ok) break;
+                    if (res != WriteResult.success) break;
 
                     WaitHandle[] waiter = new WaitHandle[2];
                     waiter[0] = _transmitWrItemEvent;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DispManager.Communication.DispDataService.DataContract;
+using DispDataService.DataContract;
 
 namespace DispManager.Communication.WcfGeneralDispDataClient.Specific
 {

@@ -14,7 +14,7 @@ namespace DispManager.Components.Helper.AvalonDock
         /// Collects documents from docked panes and from floating windows; the layout tree alone
         /// does not cover documents in floating windows.
         /// </summary>
-        public static List<LayoutDocument> GetDocuments(DockingManager dockManager)
+        public static List<LayoutDocument> GetDocuments(this DockingManager dockManager)
         {
             if (dockManager == null)
             {
@@ -40,7 +40,7 @@ namespace DispManager.Components.Helper.AvalonDock
         /// Returns the content objects of all documents that are of type T, in the order
         /// GetDocuments found them.
         /// </summary>
-        public static List<T> GetMyDocuments<T>(DockingManager dockManager)
+        public static List<T> GetMyDocuments<T>(this DockingManager dockManager)
         {
             if (dockManager == null)
             {
@@ -55,7 +55,7 @@ namespace DispManager.Components.Helper.AvalonDock
         /// <summary>
         /// Returns default(T), null for reference types, when no document of type T is open.
         /// </summary>
-        public static T GetMyFirstDocument<T>(DockingManager dockManager)
+        public static T GetMyFirstDocument<T>(this DockingManager dockManager)
         {
             List<T> myDocuments = GetMyDocuments<T>(dockManager);
             if (myDocuments.Count != 0)
@@ -65,7 +65,7 @@ namespace DispManager.Components.Helper.AvalonDock
             return default(T);
         }
 
-        public static object GetActiveContent(DockingManager dockManager)
+        public static object GetActiveContent(this DockingManager dockManager)
         {
             if (dockManager == null)
             {
@@ -84,7 +84,7 @@ namespace DispManager.Components.Helper.AvalonDock
         /// <summary>
         /// A null doc or a doc not in any document leaves the active content unchanged.
         /// </summary>
-        public static void ActivateDocument(DockingManager dockManager, DispManagerDoc doc)
+        public static void ActivateDocument(this DockingManager dockManager, DispManagerDoc doc)
         {
             if (dockManager == null)
             {
@@ -106,7 +106,7 @@ namespace DispManager.Components.Helper.AvalonDock
             }
         }
 
-        public static global::AvalonDock.Controls.LayoutFloatingWindowControl[] GetFloatingWindows(DockingManager dockManager)
+        public static global::AvalonDock.Controls.LayoutFloatingWindowControl[] GetFloatingWindows(this DockingManager dockManager)
         {
             if (dockManager == null)
             {

@@ -1,10 +1,6 @@
 namespace DispManager.Dialogs.Data.DisplayProperties
 {
   using DispManager.Components.Storage;
-  using Pelmeto.SXEditor.View;
-  using Pelmeto.SXEditor.Settings.View.Interfaces;
-  using Pelmeto.SXEditor.Settings.Storage;
-  using Pelmeto.SXEditor.Schemes;
 
   // ***********************************************************************
   //

@@ -1,4 +1,3 @@
-using Pelmeto.SXDisplay.SXBuilder;
 using DispManager.Components.Excel;
 
 

@@ -1159,7 +1159,7 @@ namespace DispManager.Dialogs.Data.ShiftPlanning
                         // mode, and the cycle time follows while typing, not only on OK.
                         if (this._updateCtrl == false)
                         {
-                            if (this._mode == Components.ShiftPlanning.ShiftPlanMode.TargetValue)
+                            if (this._mode == ShiftPlanMode.TargetValue)
                             {
                                 this.UpdateData(this._myShiftData);
                                 this.UpdateCtrl(this._myShiftData);
