@@ -343,6 +343,12 @@ namespace DispManager
             // displays, layout and user settings below are stored even in that case, so they are
             // saved on every close attempt.
             e.Cancel = !_mainWndVM.Close();
+            // The documents are told that the main window closes; one that refuses keeps it open.
+            if (!e.Cancel)
+            {
+                foreach (DisplayDoc doc in dockManager.GetMyDocuments<DisplayDoc>())
+                    e.Cancel |= !doc.MainWndClosing();
+            }
             TextTimerItemStorage textStorage = new TextTimerItemStorage();
             textStorage.Store(_textTimer.TimerItems);
             _documentLoader.StoreDisplays();

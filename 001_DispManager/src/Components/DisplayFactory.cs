@@ -60,6 +60,13 @@ namespace DispManager.Components
          // a half-initialized display exists.
          CheckComponents();
 
+         // The documents of the later version come from their own factories.
+         DispCreation.DisplayFactory laterFactory = GetLaterFactory(dispInfo.DisplayDoc);
+         if (laterFactory != null)
+         {
+            return laterFactory.GetDisplay(dispInfo);
+         }
+
          DisplayDoc retVal = CreateDisplay(dispInfo.DisplayDoc);
          // FontDisposer and DisplayInfo are assigned before Init, so Init can use both.
          retVal.FontDisposer = this.FontDisposer;
@@ -139,6 +146,22 @@ namespace DispManager.Components
             // runs.
             throw new NotSupportedException("dispDocType");
          }
+      }
+
+      /// <summary>
+      /// The factory of a document type of the later version, with this factory's components; null for the others.
+      /// </summary>
+      private DispCreation.DisplayFactory GetLaterFactory(DispManager.Components.Storage.DisplayDocType dispDocType)
+      {
+         if (dispDocType == DispManager.Components.Storage.DisplayDocType.SX502ServiceDoc)
+         {
+            return new DispCreation.SX502ServiceDispFactory() { FontDisposer = FontDisposer, TextTimer = TextTimer, BrightnessTimer = BrightnessTimer, FileTimer = FileTimer };
+         }
+         if (dispDocType == DispManager.Components.Storage.DisplayDocType.MyXCDispDoc)
+         {
+            return new DispCreation.MyXCDispFactory() { FontDisposer = FontDisposer, ComChannelManager = ComChannelManager, TextTimer = TextTimer, BrightnessTimer = BrightnessTimer, FileTimer = FileTimer };
+         }
+         return null;
       }
 
       /// <summary>
