@@ -87,13 +87,6 @@ namespace DispManager.Components
             brightnessTimerTarget.BrightnessTimer = BrightnessTimer;
          }
 
-         // The numeric XC display takes the brightness timer as a client.
-         IBrightnessTimerClient brightnessTimerClient = retVal as IBrightnessTimerClient;
-         if (brightnessTimerClient != null)
-         {
-            brightnessTimerClient.BrightnessTimer = BrightnessTimer;
-         }
-
          // FileTimer is not checked in CheckComponents, so a display that implements
          // IFileTimerTarget can receive null here.
          IFileTimerTarget fileTimerTarget = retVal as IFileTimerTarget;

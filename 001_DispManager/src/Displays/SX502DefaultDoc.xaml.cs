@@ -757,8 +757,8 @@ namespace DispManager.Displays
         }
 
         /// <summary>
-        /// Online text responses are accepted without further handling. Any protocol type not
-        /// listed throws.
+        /// Online text and Ethernet responses are accepted without further handling. Any protocol
+        /// type not listed throws.
         /// </summary>
         protected override void ProcessComResponse(IComProtocolEx comProtocol)
         {
@@ -770,6 +770,8 @@ namespace DispManager.Displays
                 ProcessSXFont(comProtocol as SXFontComProtocolEx);
             else if (comProtocol is XC4CpuComProtocolEx)
                 ProcessXC4CpuResponse(comProtocol as XC4CpuComProtocolEx);
+            else if (comProtocol is XC4EthComProtocolEx)
+                ;
             else if (comProtocol is EchoTextComProtocolEx)
                 ProcessEchoResponse(comProtocol as EchoTextComProtocolEx);
             else if (comProtocol is EchoFixTextComProtocol)

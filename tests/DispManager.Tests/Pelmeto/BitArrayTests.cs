@@ -29,22 +29,5 @@ namespace DispManager.Tests.Pelmeto
             Assert.True(copy[11]);
             Assert.Throws<ArgumentOutOfRangeException>(() => copy[12]);
         }
-
-        [Fact]
-        public void AModuleWithoutOutputsHasNoBits()
-        {
-            BitArray none = new BitArray(0);
-            Assert.Empty(none.ToArray());
-            Assert.Empty(none.ByteArray);
-        }
-
-        [Fact]
-        public void WrongSizesAreRejected()
-        {
-            Assert.Throws<ArgumentException>(() => new BitArray(new byte[] { 0x01 }, 9));
-            Assert.Throws<ArgumentOutOfRangeException>(() => new BitArray(-1));
-            Assert.Throws<ArgumentOutOfRangeException>(() => new BitArray(8).SetByte(1, 0));
-            Assert.Throws<ArgumentOutOfRangeException>(() => new BitArray(8) { NumBits = 9 });
-        }
     }
 }

@@ -49,6 +49,13 @@ namespace DispManager.Tests.Pelmeto
                 Assert.Contains(set.CharUpperPart(SXEncoding.GetBytes(new[] { 'Ü' })[0]), b => b != 0);
                 Assert.DoesNotContain(set.CharUpperPart(' '), b => b != 0);
             }
+
+            // The default user fonts of every new display pass the height check of the user-font
+            // dialog; the half-height one is proportional.
+            string half = Path.Combine(FontDir, SX502FontDisposer.ACALA7P);
+            Assert.True(fonts.AddUserFont(half, FontHeight.UserFontHalfHeight));
+            Assert.True(fonts.AddUserFont(Path.Combine(FontDir, SX502FontDisposer.ACALA14), FontHeight.UserFontFullHeight));
+            Assert.True(fonts.GetUserFont(half).GetCharacterWidth('i') < fonts.GetUserFont(half).GetCharacterWidth('M'));
         }
 
         [Fact]

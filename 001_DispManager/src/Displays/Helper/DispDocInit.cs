@@ -123,7 +123,8 @@ namespace DispManager.Displays.Helper
         }
 
         /// <summary>
-        /// Colours the SX502 commands (and the custom macros, if any) and corrects redundant ones.
+        /// Colours the SX502 commands (and the custom macros, if any), corrects redundant ones and
+        /// puts the SX502 line break before each new line that Enter starts.
         /// </summary>
         public static void InitEditor(SXEditEx edit, ICustomMacros customMacros = null)
         {
@@ -132,6 +133,7 @@ namespace DispManager.Displays.Helper
 
             edit.DecorationScheme = new DecorationSchemeSX502() { CustomMacros = customMacros }.Scheme;
             edit.CorrectionScheme = CorrectionSchemeSX502.Scheme;
+            edit.EndOfLine = SX502Cmd.lineBreak;
         }
 
         public static SX502CpuController CreateSx502CpuController(SX502CPU cpu, SXEditEx edit,
