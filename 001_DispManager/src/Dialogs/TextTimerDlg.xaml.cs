@@ -156,7 +156,8 @@ namespace DispManager.Dialogs {
                 _myData.DateOptThursday || _myData.DateOptFriday || _myData.DateOptSaturday || _myData.DateOptSunday)
                 return DateOpt.DayOfWeek;
 
-            // Thrown when no date option is checked; btnApply_Click does not catch it.
+            // Not reached from the dialog: its data starts with Daily checked and the radio
+            // buttons keep one option checked.
             throw new InvalidOperationException("DateOpt");
         }
 

@@ -16,6 +16,7 @@ namespace PelmetoCtrl1
 
         private readonly ComboBox _hours = new ComboBox { Width = 48 };
         private readonly ComboBox _minutes = new ComboBox { Width = 48 };
+        private bool _showing;
 
         public TimePicker()
         {
@@ -43,13 +44,15 @@ namespace PelmetoCtrl1
 
         private void ShowTime()
         {
+            _showing = true;
             _hours.SelectedIndex = SelectedTime.Hour;
             _minutes.SelectedIndex = SelectedTime.Minute;
+            _showing = false;
         }
 
         private void TakeTime()
         {
-            if (_hours.SelectedIndex < 0 || _minutes.SelectedIndex < 0)
+            if (_showing || _hours.SelectedIndex < 0 || _minutes.SelectedIndex < 0)
                 return;
             DateTime t = SelectedTime;
             if (t.Hour != _hours.SelectedIndex || t.Minute != _minutes.SelectedIndex)

@@ -160,6 +160,26 @@ namespace DispManager.Tests.Components
         }
 
         [Fact]
+        public void FileTimerDoesNotRaiseAnItemDueOnTheNextDay()
+        {
+            FileTimer timer;
+            using (var ui = new UiThread())
+            {
+                FileTimerItem item = CreateFileTimer(ui, "none.txt", e => { }, out timer);
+                // LastCheck + Period lies on the next day, at this time of day.
+                item.LastCheck = DateTime.Now;
+                item.Period = TimeSpan.FromDays(1);
+                var raised = new List<string>();
+                timer.ItemDueEvent += (s, e) => raised.Add(e.Item.TargetID);
+                timer.Start();
+                Thread.Sleep(500);
+                timer.Stop();
+
+                Assert.Equal(new List<string> { "Other" }, raised);
+            }
+        }
+
+        [Fact]
         public void FileTimerCountsAMissingFileAsError()
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");

@@ -13,7 +13,6 @@ namespace DispManager.Components.DataFileTimer
     public class FileTimer : IFileTimer
     {
         Timer _threadTimer;
-        DateTimeComparer _dtComparer = new DateTimeComparer();
 
         List<FileTimerItem> _timerItems = new List<FileTimerItem>();
         object _syncTimerItems = new object();
@@ -109,10 +108,10 @@ namespace DispManager.Components.DataFileTimer
 
         bool IsItemDue(FileTimerItem item, DateTime now)
         {
-            // Due when now reaches LastCheck + Period. With Period 10 s and LastCheck 12:00:00,
-            // the item is due from 12:00:10.
+            // Due when now reaches LastCheck + Period, date included. With Period 10 s and
+            // LastCheck 23:59:55, the item is due from 00:00:05 of the next day.
             DateTime due = item.LastCheck + item.Period;
-            if (_dtComparer.CompareTime(now, due) >= 0)
+            if (now >= due)
                 return true;
             return false;
         }

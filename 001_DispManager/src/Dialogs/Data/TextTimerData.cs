@@ -16,6 +16,7 @@ namespace DispManager.Dialogs.Data {
 		public TextTimerData() {
 			Displays = new ObservableCollection<TextTimerDisp>();
 			TimerItems = new ObservableCollection<TextTimerDlgItem>();
+			_dateOptDaily = true;
 		}
 
 		/// <summary>
