@@ -3,6 +3,8 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Data;
+using System.Windows.Media;
 using AvalonDock.Layout;
 using DispManager.Components.Helper;
 using DispManager.ViewModel;
@@ -74,6 +76,10 @@ namespace DispManager.Displays
 
                 _docVM = value;
                 DataContext = _docVM;
+                // The document's view scales with the zoom of its view model.
+                LayoutTransform = new ScaleTransform();
+                BindingOperations.SetBinding(LayoutTransform, ScaleTransform.ScaleXProperty, new Binding("Zoom") { Source = _docVM });
+                BindingOperations.SetBinding(LayoutTransform, ScaleTransform.ScaleYProperty, new Binding("Zoom") { Source = _docVM });
             }
         }
 

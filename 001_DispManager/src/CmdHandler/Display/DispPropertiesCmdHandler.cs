@@ -12,7 +12,7 @@ namespace DispManager.CmdHandler.Display
 {
     /// <summary>
     /// Edits the properties of the current display (brightness, paging interval, connection),
-    /// stores them in its display file and reconnects the display with them.
+    /// stores them in its display file and reconnects the display with them if it was connected.
     /// </summary>
     internal class DispPropertiesCmdHandler
     {
@@ -71,12 +71,14 @@ namespace DispManager.CmdHandler.Display
                 SXEditDisplay.SetPagingInterval(data.DispTabData.PagingInterval);
             }
             // The new connection settings and the brightness (sent when a connection is set up)
-            // take effect with a new connection.
+            // take effect with a new connection; only a display that was connected is connected again.
             if (ComDocument != null)
             {
+                bool connected = ComDocument.Connected;
                 ComDocument.Disconnect(true);
                 ComDocument.InitConnection();
-                ComDocument.Connect();
+                if (connected)
+                    ComDocument.Connect();
             }
             OnDispPropertiesChanged();
         }

@@ -76,7 +76,15 @@ namespace AvalonDock.Layout.Serialization
             if (panel.Children.Count == 0)
                 panel.Children.Add(new LayoutDocumentPane());
             root.RootPanel = panel;
-            root.ActiveContent = active;
+            // The restored document becomes active once the caller is done restoring, so the
+            // listeners it suspended meanwhile hear of it, as of a tab the user selects; an
+            // active document that the caller sets meanwhile stays, and one it closed is not set.
+            root.ActiveContent = null;
+            _manager.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (root.ActiveContent == null && root.Descendents().Contains(active))
+                    root.ActiveContent = active;
+            }));
         }
     }
 
