@@ -151,17 +151,12 @@ namespace DispManager.CmdHandler
         private void EndConnectDisplays(List<string> failedDesc)
         {
             // Set happens first, so a finish inside the 100 ms wait stops the dialog from ever
-            // opening. If _connectDlg is still null then, nothing is reported and sub-displays are
-            // not refreshed.
+            // opening. Results are still reported and sub-displays refreshed on the UI thread.
             _endConnectDisplaysEvent.Set();
-            if (_connectDlg == null)
-            {
-                return;
-            }
 
-            // Called first on the worker thread; it re-posts itself to the dialog's dispatcher,
+            // Called first on the worker thread; it re-posts itself to the application's dispatcher,
             // because closing the dialog and showing message boxes need the UI thread.
-            if (_connectDlg.Dispatcher.CheckAccess())
+            if (System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
                 CloseConnectDlg();
                 if (failedDesc.Count != 0)
@@ -181,7 +176,7 @@ namespace DispManager.CmdHandler
             else
             {
                 Action<List<string>> method = new Action<List<string>>(EndConnectDisplays);
-                _connectDlg.Dispatcher.BeginInvoke(method, failedDesc);
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(method, failedDesc);
             }
         }
 
