@@ -183,7 +183,10 @@ namespace DispManager.Communication
             IComChannelClient[] relatedClients = this.GetRelatedClients(client, comChannelKey);
             foreach (IComChannelClient client2 in relatedClients)
             {
-                client2.HandleConnectionStateChanged(connected, comChannelKey);
+                foreach (int key in this.GetClientKeys(client2, comChannel))
+                {
+                    client2.HandleConnectionStateChanged(connected, key);
+                }
             }
             return connected;
         }
@@ -238,10 +241,11 @@ namespace DispManager.Communication
             }
             else
             {
+                ComJobDispatcher dispatcher2 = this.GetComChannel(client, comChannelKey);
                 bool flag = false;
                 foreach (IComChannelClient client2 in relatedClients)
                 {
-                    if (client2.IsConnected(comChannelKey))
+                    if (Array.Exists(this.GetClientKeys(client2, dispatcher2), client2.IsConnected))
                     {
                         flag = true;
                         break;
@@ -249,7 +253,6 @@ namespace DispManager.Communication
                 }
                 if (!flag)
                 {
-                    ComJobDispatcher dispatcher2 = this.GetComChannel(client, comChannelKey);
                     dispatcher2.ComChannel.Disconnect();
                 }
             }
@@ -272,7 +275,10 @@ namespace DispManager.Communication
             IComChannelClient[] relatedClients = this.GetRelatedClients(client, comChannelKey);
             foreach (IComChannelClient client2 in relatedClients)
             {
-                client2.HandleConnectionStateChanged(false, comChannelKey);
+                foreach (int key in this.GetClientKeys(client2, comChannel))
+                {
+                    client2.HandleConnectionStateChanged(false, key);
+                }
             }
         }
 
@@ -416,6 +422,19 @@ namespace DispManager.Communication
                             break;
                         }
                     }
+                }
+            }
+            return list.ToArray();
+        }
+
+        private int[] GetClientKeys(IComChannelClient client, ComJobDispatcher dispatcher)
+        {
+            List<int> list = new List<int>();
+            foreach (KeyValuePair<int, ComJobDispatcher> pair in this._comClient[client])
+            {
+                if (pair.Value == dispatcher)
+                {
+                    list.Add(pair.Key);
                 }
             }
             return list.ToArray();
