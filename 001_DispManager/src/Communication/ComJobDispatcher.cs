@@ -292,7 +292,7 @@ namespace DispManager.Communication
 		/// <param name="data"></param>
 		private void AddToPacketQueue(byte[] data)
 		{
-			if (PacketSize == PacketSizeNoPackets)
+			if (PacketSize == PacketSizeNoPackets || data.Length == 0)
 			{
 				_packetQueue.Enqueue(data);
 				return;
@@ -302,7 +302,7 @@ namespace DispManager.Communication
 			int startIndex = 0;
 
 			// Example: 2500 bytes with PacketSize 1024 gives packets of 1024, 1024 and 452. Empty
-			// data queues no packet at all.
+			// data is queued above as a single empty packet.
 			while (length > 0)
 			{
 				int packageSize = (length >= PacketSize) ? PacketSize : length;
