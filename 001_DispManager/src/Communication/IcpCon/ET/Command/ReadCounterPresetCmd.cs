@@ -64,7 +64,7 @@ namespace DispManager.Communication.IcpCon.ET.Command
                 UInt16 highValue = responsePDU.Values[j + 1];
                 // Registers come low word first, so the pair 0x3880, 0x0001 gives 0x00013880
                 // (80000).
-                values[i] = Convert.ToUInt32(highValue << 16) | lowValue;
+                values[i] = ((UInt32)highValue << 16) | lowValue;
                 i++;
             }
 
