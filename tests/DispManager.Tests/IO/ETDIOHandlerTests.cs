@@ -20,13 +20,14 @@ namespace DispManager.Tests.IO
             using (var peer = new Et7050Peer())
             {
                 peer.InputRegs[0x10] = 7; peer.InputRegs[0x11] = 1;   // counter 0, low word first
+                peer.InputRegs[0x13] = 0x8000;                        // counter 1 at 2^31
                 peer.InputRegs[0x14] = 300;                           // counter 2
                 peer.Inputs[0x23] = true;                             // high latch of DI 3
                 var handler = Start(peer);
                 try
                 {
                     Assert.True(WaitFor(() => handler.DIOModule.GetDIHighLatchState()[3]));
-                    Assert.Equal(new uint[] { 0x10007, 0, 300 }, handler.DIOModule.GetCounterValues().Take(3));
+                    Assert.Equal(new uint[] { 0x10007, 0x80000000, 300 }, handler.DIOModule.GetCounterValues().Take(3));
                     Assert.True(handler.DIOModule.GetCounterEnableState().All(b => b));
                     Assert.True(handler.DIOModule.GetEnableDILatch());
                     // the latch is cleared after it was read

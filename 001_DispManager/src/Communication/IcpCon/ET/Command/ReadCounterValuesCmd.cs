@@ -65,7 +65,7 @@ namespace DispManager.Communication.IcpCon.ET.Command
                 // The first register of the pair ends up in the low 16 bits and the second in the
                 // high 16 bits. For example, registers 0x0001, 0x0002 give 0x00020001.
                 // SetCounterPresetCmd writes registers in the same order.
-                CounterValues[index] = Convert.ToUInt32(LowOrder << 16) | HighOrder ;
+                CounterValues[index] = (Convert.ToUInt32(LowOrder) << 16) | HighOrder ;
                 index++;
             }
 
