@@ -16,6 +16,7 @@ namespace DispManager.Communication.IcpCon.ET {
         private int _tryReconnectCount;
         private AutoResetEvent _abortReconnectEvent = new AutoResetEvent(false);
         private AutoResetEvent _reconnectAbortedEvent = new AutoResetEvent(false);
+        private readonly object _reconnectLock = new object();
 
         public ETDIOHandler(String id) {
             if (id == null) {
@@ -151,8 +152,14 @@ namespace DispManager.Communication.IcpCon.ET {
 
             // Waits until the reconnect loop has seen the abort, so polling is not restarted after
             // Stop has disconnected.
-            if (_reconnectInProgress) {
-                _abortReconnectEvent.Set();
+            bool waitForAbort;
+            lock (_reconnectLock) {
+                waitForAbort = _reconnectInProgress;
+                if (waitForAbort) {
+                    _abortReconnectEvent.Set();
+                }
+            }
+            if (waitForAbort) {
                 _reconnectAbortedEvent.WaitOne();
             }
 
@@ -199,15 +206,17 @@ namespace DispManager.Communication.IcpCon.ET {
                 // With MaxTryReconnect 3 the fourth failed connect gives up, after three waits of
                 // ReconnectWaitTimeMS.
                 if (_tryReconnectCount > MaxTryReconnect) {
-                    _tryReconnectCount = 0;
-                    _reconnectInProgress = false;
+                    lock (_reconnectLock) {
+                        _tryReconnectCount = 0;
+                        _reconnectInProgress = false;
 
-                    // An abort that arrives during the last attempt is acknowledged instead of
-                    // reporting a failed start.
-                    if (_abortReconnectEvent.WaitOne(0))
-                    {
-                        _reconnectAbortedEvent.Set();
-                        return;
+                        // An abort that arrives during the last attempt is acknowledged instead of
+                        // reporting a failed start.
+                        if (_abortReconnectEvent.WaitOne(0))
+                        {
+                            _reconnectAbortedEvent.Set();
+                            return;
+                        }
                     }
 
                     var args = new StartDIOHandlerEventArgs(false, _tcpCom.ConnectError);
@@ -223,17 +232,19 @@ namespace DispManager.Communication.IcpCon.ET {
                 }
             }
 
-            _tryReconnectCount = 0;
-            _reconnectInProgress = false;
+            lock (_reconnectLock) {
+                _tryReconnectCount = 0;
+                _reconnectInProgress = false;
 
-            // Restarts with the same init choice the poller had before the error.
-            _moduleIOHandler.Start(_moduleIOHandler.InitModuleActive);
+                // Restarts with the same init choice the poller had before the error.
+                _moduleIOHandler.Start(_moduleIOHandler.InitModuleActive);
 
-            // An abort raised while reconnecting is still acknowledged so Stop does not wait
-            // forever.
-            if (_abortReconnectEvent.WaitOne(0))
-            {
-                _reconnectAbortedEvent.Set();
+                // An abort raised while reconnecting is still acknowledged so Stop does not wait
+                // forever.
+                if (_abortReconnectEvent.WaitOne(0))
+                {
+                    _reconnectAbortedEvent.Set();
+                }
             }
         }
 
