@@ -156,6 +156,7 @@ namespace DispManager.Communication.IcpCon
             _interruptIOModule.SetDigitalOutput(output);
 
             _interruptResult = false;
+            _interruptCompletedEvent.Reset();
             _interruptEvent.Set();
             
             // On a timeout the result stays false, even if the command still runs later.
@@ -179,6 +180,7 @@ namespace DispManager.Communication.IcpCon
             
 
             _interruptResult = false;
+            _interruptCompletedEvent.Reset();
             _interruptEvent.Set();
 
             if (_interruptCompletedEvent.WaitOne(toutms))
@@ -479,9 +481,9 @@ namespace DispManager.Communication.IcpCon
         {
             if ((!(_disposed) & (disposing)))
             {
-                _disposed = true;
                 //Dispose managed resources here
                 Stop();
+                _disposed = true;
                 ComChannel.Disconnect();
                 if (_toutTimer != null)
                 {
