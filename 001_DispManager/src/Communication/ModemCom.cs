@@ -421,7 +421,8 @@ namespace DispManager.Communication
                 return false;
             }
             this.State = ModemState.WaitConnect;
-            // Any modem output ends this wait, not only CONNECT, so the text is checked below.
+            // Any complete line of modem output ends this wait, not only CONNECT, so the text is
+            // checked below.
             // ConnectTimeout is 60000 ms by default.
             if (!WaitModemConnect())
             {
@@ -451,17 +452,21 @@ namespace DispManager.Communication
             cmd += ModemCom.CmdSuffix;  // "\r\n"
             byte[] txData = Encoding.ASCII.GetBytes(cmd);
             // The response event is reset and the port buffer cleared before transmitting, so
-            // earlier modem output cannot satisfy the wait. Any received byte ends the wait, not a
-            // full reply.
+            // earlier modem output cannot satisfy the wait. The wait ends once a complete line has
+            // been received.
             _modemResponseEvent.Reset();
             _serialCom.ClearReadBuffer();
             _serialCom.TransmitAsync(txData,0,txData.Length);
-            SetTimeOut(ModemResponseTimeout);
             WaitHandle[] waitH = {_toutEvent, _modemResponseEvent};
-            int index = WaitHandle.WaitAny(waitH);
-            _modemResponseEvent.Reset();
+            int index;
+            do
+            {
+                SetTimeOut(ModemResponseTimeout);
+                index = WaitHandle.WaitAny(waitH);
+                _modemResponseEvent.Reset();
+            } while (index != 0 && !RxLineReceived());
             this.ResetTimeOut();
-            // Index 0 is _toutEvent, so false means nothing arrived within ModemResponseTimeout.
+            // Index 0 is _toutEvent, so false means no complete line arrived within ModemResponseTimeout.
             return (index == 0)? false : true;
         }
 
@@ -495,12 +500,25 @@ namespace DispManager.Communication
 
         bool WaitModemConnect()
         {
-            SetTimeOut(ConnectTimeout);
             WaitHandle[] waitH = {_toutEvent, _modemResponseEvent};
-            int index = WaitHandle.WaitAny(waitH);
-            _modemResponseEvent.Reset();
+            int index;
+            do
+            {
+                SetTimeOut(ConnectTimeout);
+                index = WaitHandle.WaitAny(waitH);
+                _modemResponseEvent.Reset();
+            } while (index != 0 && !RxLineReceived());
             this.ResetTimeOut();
             return (index == 0)? false : true;
+        }
+
+        bool RxLineReceived()
+        {
+            lock (_syncRxData)
+            {
+                String rxStr = Encoding.ASCII.GetString(_rxData.ToArray()).TrimStart('\r', '\n');
+                return rxStr.IndexOfAny(new char[]{'\r','\n'}) > 0;
+            }
         }
 
         bool NoCarrier()
