@@ -436,9 +436,9 @@ namespace DispManager.Communication
 			{
 				// Sometimes this timeout occurs even if BytesToRead == 0
 			}
-			catch(Exception exc)
+			catch(Exception)
 			{
-				throw exc;
+				// The port was closed or removed while reading; nothing may escape the event thread.
 			}
 		}
 
