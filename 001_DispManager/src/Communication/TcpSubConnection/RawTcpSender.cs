@@ -216,6 +216,7 @@ namespace DispManager.Communication.TcpSubConnection
 
         void HandleClosedByRemoteStation(object sender, ComChannelClosedEventArgs e)
         {
+        retry:
             if (_manuallyDisconnected)
             {
                 return;
@@ -249,7 +250,7 @@ namespace DispManager.Communication.TcpSubConnection
                 _reconnectAttempts++; // prevent endless loum
 
                 // connect not successfull, try again
-                HandleClosedByRemoteStation(sender, e);
+                goto retry;
             }
         }
         #endregion
