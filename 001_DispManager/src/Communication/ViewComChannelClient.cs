@@ -165,8 +165,9 @@ namespace DispManager.Communication {
       public bool Connect(int comChannelKey) {
          // try to register it to the ComChannelManager
          if (!_comChannelInfo[comChannelKey].Registered) {
-            if (!InitComChannel(comChannelKey, _comChannelInfo[comChannelKey].ComChannelCreator)) {
-               OnConnectionStateChanged(false, comChannelKey);
+            Func<int, IComChannelCreator, bool> init = InitComChannel;
+            if (!(bool)Dispatcher.Invoke(init, comChannelKey, _comChannelInfo[comChannelKey].ComChannelCreator)) {
+               Dispatcher.Invoke(new Action<bool, int>(OnConnectionStateChanged), false, comChannelKey);
                return false;
             }
          }
@@ -180,7 +181,7 @@ namespace DispManager.Communication {
             return connected;
          }
          catch (InvalidOperationException) {
-            OnConnectionStateChanged(false, comChannelKey);
+            Dispatcher.Invoke(new Action<bool, int>(OnConnectionStateChanged), false, comChannelKey);
             return false;
          }
       }
@@ -296,8 +297,7 @@ namespace DispManager.Communication {
             // The counter is incremented atomically because callbacks can finish concurrently.
             // With 3 keys, only the completion that brings it to 3 closes the dialog and reports
             // the failures.
-            System.Threading.Interlocked.Increment(ref _asyncConnectionsDone);
-            if (_asyncConnectionsDone == info.TotalConnections) {
+            if (System.Threading.Interlocked.Increment(ref _asyncConnectionsDone) == info.TotalConnections) {
                CloseConnectDlg();
                lock (_failedConnectionKeys) {
                   if (_failedConnectionKeys.Count != 0) {
@@ -776,7 +776,7 @@ namespace DispManager.Communication {
       }
       private void TimerAutoDisconnect_Tick(object sender, EventArgs e) {
          // Disables itself first, so each armed timer disconnects only once.
-         SetAutoDisconnectTimer(-1);
+         _timerAutoDisconnect.Stop();
          // Closes every channel of the last protocol that showed the transfer dialog.
          foreach (int key in _autoDisconnectComProtocol.ComChannelKeys) {
             bool closeComChannel = true;
