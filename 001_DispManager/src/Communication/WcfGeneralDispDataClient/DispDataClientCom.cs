@@ -209,10 +209,10 @@ namespace DispManager.Communication.WcfGeneralDispDataClient
                 throw new ArgumentException("offset + count > buffer.Length");
             }
 
-            // With a zero offset the whole caller buffer is sent as is, even when count is smaller
-            // than its length. Only a positive offset copies out the count bytes.
+            // The caller buffer is sent as is only when offset is zero and count equals its length.
+            // Otherwise the count bytes are copied out.
             Byte[] arr = buffer;
-            if (offset > 0)
+            if (offset > 0 || count < buffer.Length)
             {
                 arr = new Byte[count];
                 Array.Copy(buffer, offset, arr, 0, count);
