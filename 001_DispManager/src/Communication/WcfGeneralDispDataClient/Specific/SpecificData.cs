@@ -3,6 +3,8 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Collections.Generic;
+using System.Reflection;
 
 namespace DispManager.Communication.WcfGeneralDispDataClient.Specific
 {
@@ -93,6 +95,7 @@ namespace DispManager.Communication.WcfGeneralDispDataClient.Specific
                 mem.Position = 0;
 
                 BinaryFormatter bin = new BinaryFormatter();
+                bin.Binder = new RxBinder();
 
                 try
                 {
@@ -108,5 +111,57 @@ namespace DispManager.Communication.WcfGeneralDispDataClient.Specific
         }
 
         #endregion Public
+
+        private sealed class RxBinder : SerializationBinder
+        {
+            private readonly HashSet<Type> _allowed = new HashSet<Type>();
+
+            public RxBinder()
+            {
+                Collect(typeof(T));
+            }
+
+            private void Collect(Type type)
+            {
+                if (type == null || !_allowed.Add(type))
+                    return;
+
+                if (type.HasElementType)
+                    Collect(type.GetElementType());
+
+                if (type.IsGenericType)
+                    foreach (Type arg in type.GetGenericArguments())
+                        Collect(arg);
+
+                for (Type t = type; t != null; t = t.BaseType)
+                    foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!field.IsNotSerialized)
+                            Collect(field.FieldType);
+            }
+
+            private bool IsAllowed(Type type)
+            {
+                if (typeof(Delegate).IsAssignableFrom(type))
+                    return false;
+
+                if (_allowed.Contains(type) || type.Assembly == typeof(T).Assembly)
+                    return true;
+
+                if (type.HasElementType)
+                    return IsAllowed(type.GetElementType());
+
+                return type.IsGenericType && type.GetGenericArguments().All(IsAllowed);
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException("Type not allowed: " + typeName);
+
+                return type;
+            }
+        }
     }
 }
