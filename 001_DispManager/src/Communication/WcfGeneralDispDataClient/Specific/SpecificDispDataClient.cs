@@ -250,11 +250,15 @@ namespace DispManager.Communication.WcfGeneralDispDataClient.Specific
 
             _connectDone.Reset();
 
+            _connectSync = true;
+
             // Trigger asynchronous connecting
-            ConnectAsync();
+            _connecting = true;
+            _connectCount++;
+            _proxy.MaxReceivedMessageSize = MaxReceivedMessageSize;
+            _proxy.EnterSessionAsync(ClientInfo);
 
             // Wait here until connected
-            _connectSync = true;
             _connectDone.WaitOne();
 
             error = _connectError;
