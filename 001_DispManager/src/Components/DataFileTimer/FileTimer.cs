@@ -101,7 +101,7 @@ namespace DispManager.Components.DataFileTimer
                 }
                 catch (Exception ex)
                 {
-                    throw ex;
+                    System.Diagnostics.Trace.TraceError(ex.ToString());
                 }
             }
         }
