@@ -488,8 +488,11 @@ namespace DispManager.Components
             {
                 DisplayDoc displayDoc = doc as DisplayDoc;
                 // Every display is saved back to the path it was loaded from.
-                if (displayDoc != null)
-                    displayInfoStorage.Store(displayDoc.DisplayInfo.FullFileName, displayDoc.DisplayInfo);
+                if (displayDoc != null && displayInfoStorage.Store(displayDoc.DisplayInfo.FullFileName, displayDoc.DisplayInfo) == false)
+                    MessageBox.Show(string.Format(_res.GetString("msgErrStoreFile"), displayDoc.DisplayInfo.FullFileName),
+                        App.Resx.GetString("appName"),
+                        MessageBoxButton.OK,
+                        MessageBoxImage.Error);
             }
         }
 
