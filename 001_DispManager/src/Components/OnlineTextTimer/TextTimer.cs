@@ -113,6 +113,7 @@ namespace DispManager.Components.OnlineTextTimer
         {
             if (this._threadTimer == null)
             {
+                this._disposed = false;
                 this._threadTimer = new System.Threading.Timer(
                     new TimerCallback(this.ThreadTimerTick));
 
