@@ -475,8 +475,14 @@ namespace DispManager.Components.ShiftPlanning {
                 if (!shiftData.IsPauseEnabled(i))
                     continue;
 
-                if (IsPauseOverMidnight(shiftData, i))
+                if (IsPauseOverMidnight(shiftData, i)) {
+                    // A crossing pause lies after midnight from midnight up to its end.
+                    if (normalizedTimeNow>=shiftData.GetPauseEnd(i))
+                        elapsedPauseTime+=shiftData.GetPauseEnd(i).TimeOfDay;
+                    else
+                        elapsedPauseTime+=normalizedTimeNow.TimeOfDay;
                     continue;
+                }
 
                 // Only pauses that do not cross midnight and begin before the shift Begin lie
                 // after midnight.
