@@ -130,6 +130,11 @@ namespace DispManager.Tests.Components
             Assert.True(reader.LoadMultiText(path));
             Assert.Equal(new List<string> { "A|\r\nB", "C" }, reader.MultiText);
 
+            writer.MultiText = new List<string>();
+            Assert.True(writer.StoreMultiText(path));
+            Assert.True(reader.LoadMultiText(path), reader.Err);
+            Assert.Empty(reader.MultiText);
+
             File.WriteAllText(path, "A#B#");
             Assert.False(reader.LoadMultiText(path));
             Assert.Equal("Invalid file format.", reader.Err);

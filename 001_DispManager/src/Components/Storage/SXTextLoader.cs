@@ -185,13 +185,19 @@ namespace DispManager.Components.Storage
 
         private bool FileContentToMultiText()
         {
-            // The file must contain the delimiter directly followed by the EOF marker. Everything
+            // The file must contain the delimiter directly followed by the EOF marker, or consist of
+            // the EOF marker alone for an empty page list. Everything
             // from that point on is dropped. Example with delimiter "#", EOF "E", LF "|":
             // "A|B#\r\nC#E" is cut to "A|B#\r\nC", becomes "A|B#C", splits into "A|B" and "C", and
             // ends as "A|\r\nB" and "C".
             int eofIndex = _fileContent.IndexOf(_multiDelimiter + _multiEof);
             if (eofIndex < 0)
             {
+                if (_fileContent == _multiEof)
+                {
+                    MultiText = new List<string>();
+                    return true;
+                }
                 _err = "Invalid file format.";
                 return false;
             }
