@@ -212,9 +212,8 @@ namespace DispManager.Dialogs.Data
 		/// <summary>Fügt der aktuell gewählten Anzeige einen weiteren Client hinzu.</summary>
 		public void AvailableClientToCurrentClient()
 		{
-			// Throws if no display is selected, because the null check below only covers
-			// BroadcastDisplay.
-			IBroadcastDisplay displayClient = CurrentBroadcastDispItem.BroadcastDisplay;
+			// If no display is selected, displayClient is null and the method returns below.
+			IBroadcastDisplay displayClient = CurrentBroadcastDispItem != null ? CurrentBroadcastDispItem.BroadcastDisplay : null;
 			BroadcastClientItem broadcastClientItem = _availableClientsView.CurrentItem as BroadcastClientItem;
 
 			if (displayClient == null || broadcastClientItem == null)
@@ -233,7 +232,7 @@ namespace DispManager.Dialogs.Data
 		/// <summary>Löst den aktuell gewählten Client von der Anzeige.</summary>
 		public void CurrentClientToAvailableClient()
 		{
-			IBroadcastDisplay displayClient = CurrentBroadcastDispItem.BroadcastDisplay;
+			IBroadcastDisplay displayClient = CurrentBroadcastDispItem != null ? CurrentBroadcastDispItem.BroadcastDisplay : null;
 			BroadcastClientItem broadcastClientItem = _currentClientsView.CurrentItem as BroadcastClientItem;
 
 			if (displayClient == null || broadcastClientItem == null)
@@ -247,7 +246,7 @@ namespace DispManager.Dialogs.Data
 		/// <summary>Fügt alle vergügbaren Clients an die Anzeige an.</summary>
 		public void AllToCurrentClient()
 		{
-			IBroadcastDisplay displayClient = CurrentBroadcastDispItem.BroadcastDisplay;
+			IBroadcastDisplay displayClient = CurrentBroadcastDispItem != null ? CurrentBroadcastDispItem.BroadcastDisplay : null;
 			if (displayClient == null)
 				return;
 
@@ -296,7 +295,7 @@ namespace DispManager.Dialogs.Data
 		/// <summary>Löst alle zurzeit der Anzeige zugeordneten Clients von der Anzeige.</summary>
 		public void AllToAvailableClient()
 		{
-			IBroadcastDisplay displayClient = CurrentBroadcastDispItem.BroadcastDisplay;
+			IBroadcastDisplay displayClient = CurrentBroadcastDispItem != null ? CurrentBroadcastDispItem.BroadcastDisplay : null;
 			if (displayClient == null)
 				return;
 
