@@ -41,7 +41,7 @@ namespace DispManager.Dialogs
 
             ICollectionView dataView = CollectionViewSource.GetDefaultView(_data.ComTabData.ComPortRange);
             // When the stored value is not in the range, MoveCurrentTo leaves no current item, and
-            // OK then fails at the baud rate cast.
+            // OK then keeps the stored baud rate.
             dataView.MoveCurrentTo(_data.ComTabData.ComPort);
 
             dataView = CollectionViewSource.GetDefaultView(_data.ComTabData.BaudRateRange);
@@ -60,9 +60,10 @@ namespace DispManager.Dialogs
             ICollectionView dataView;
 
             dataView = CollectionViewSource.GetDefaultView(_data.ComTabData.BaudRateRange);
-            // Unboxing throws when the baud rate view has no current item, whereas the two string
-            // reads below just yield null.
-            _data.ComTabData.Baudrate = (int)dataView.CurrentItem;
+            // The stored baud rate is kept when the baud rate view has no current item, whereas the
+            // two string reads below just yield null.
+            if (dataView.CurrentItem is int)
+                _data.ComTabData.Baudrate = (int)dataView.CurrentItem;
 
             dataView = CollectionViewSource.GetDefaultView(_data.ComTabData.ComPortRange);
             _data.ComTabData.ComPort = dataView.CurrentItem as string;
