@@ -24,8 +24,8 @@ namespace DispManager.Tests.Displays
 
             editor = "N";
             texts.MoveText(3);
-            Assert.Equal(new[] { "A1", "B", "N", "C" }, texts.TextList);
-            Assert.Equal(2, texts.CurTextIndex);
+            Assert.Equal(new[] { "A1", "B", "C", "N" }, texts.TextList);
+            Assert.Equal(3, texts.CurTextIndex);
             texts.MoveText(0);
             Assert.Equal(new[] { "N", "A1", "B", "C" }, texts.TextList);
             Assert.Equal(0, texts.CurTextIndex);

@@ -138,12 +138,13 @@ namespace DispManager.Displays.Components
             // carries the latest edit.
             RaiseUpdateText(_curTextIndex);
             string oldText = TextList[_curTextIndex];
-            TextList.Insert(index, oldText);
+            int insertIndex = index > _curTextIndex ? index + 1 : index;
+            TextList.Insert(insertIndex, oldText);
             int oldIndex = _curTextIndex;
-            _curTextIndex = index;
+            _curTextIndex = insertIndex;
             // Insert before the removal: when the target lies before the old slot the old copy
-            // moved right by one; when it lies after, removing the old copy shifts the new one
-            // left. Example: move 1 to 3 inserts at 3, removes 1, text ends at 2.
+            // moved right by one; when it lies after, the copy goes one slot further and removing
+            // the old copy shifts it left. Example: move 1 to 3 inserts at 4, removes 1, text ends at 3.
             if (index <= oldIndex) {oldIndex++;}
             else {_curTextIndex--;}
             TextList.RemoveAt(oldIndex);
