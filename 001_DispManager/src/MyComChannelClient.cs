@@ -180,26 +180,28 @@ namespace DispManager
 		/// <param name="comJobList">ComJob-List to transmit.</param>
 		private void TransmitConnection1(List<ComJob> comJobList)
 		{
+			// The queue is shared with HandleRequestedComChannel, which can run on another
+			// thread. The list is queued before the request so a later grant always finds it.
+			lock (_syncQueueComChannel1)
+			{
+				TxItem txItem = new TxItem(MyComChannelClient.CONNECTION_1, comJobList);
+				_queueComChannel1.Enqueue(txItem);
+			}
+
 			// An empty result means the port is busy; the manager then grants it later through
 			// HandleRequestedComChannel.
 			ComJobDispatcher[] comJobDispatcher = _comChannelManager.RequestComChannel(this, new int[] { MyComChannelClient.CONNECTION_1 });
 
-			// If COM-port available attach to events and start data transfer.
-			// Otherwise queue for later transmission after COM port response.
+			// If COM-port available attach to events and start data transfer with the oldest
+			// queued list. Otherwise the list stays queued until the COM port response.
 			if (comJobDispatcher.Length > 0)
 			{
 				_comChannel1 = comJobDispatcher;
 				AttachComChannel(comJobDispatcher[0]);
-				StartTransmission(comJobDispatcher[0], comJobList);
-			}
-			else
-			{
-				// The queue is shared with HandleRequestedComChannel, which can run on another
-				// thread.
 				lock (_syncQueueComChannel1)
 				{
-					TxItem txItem = new TxItem(MyComChannelClient.CONNECTION_1, comJobList);
-					_queueComChannel1.Enqueue(txItem);
+					TxItem txItem = _queueComChannel1.Dequeue();
+					StartTransmission(comJobDispatcher[0], txItem.JobList);
 				}
 			}
 		}
