@@ -416,8 +416,8 @@ namespace Pelmeto.S302
             // If new values are not null
             if (e.NewValue != null)
             {
-                // OnOpacity is pushed to existing elements only. CreateDispElements never sets it,
-                // so a rebuild falls back to each element's own default.
+                // OnOpacity is pushed to existing elements here. CreateDispElements sets it on
+                // rebuilt elements.
                 for (int i = 0; i < b.DigitNr; i++)
                     b._digits[i].OnOpacity = b.DigitOnOpacity;
 
@@ -556,6 +556,7 @@ namespace Pelmeto.S302
                 digit.OffBrush = DigitOff;
                 digit.Background = Background;
                 digit.OffOpacity = DigitOffOpacity;
+                digit.OnOpacity = DigitOnOpacity;
                 _digits.Add(digit);
             }
 
@@ -568,6 +569,7 @@ namespace Pelmeto.S302
                 colon.OffBrush = DigitOff;
                 colon.Background = Background;
                 colon.OffOpacity = DigitOffOpacity;
+                colon.OnOpacity = DigitOnOpacity;
                 colon.Position = ColonPos[i];
                 _colons.Add(colon);
             }
