@@ -144,9 +144,9 @@ namespace Pelmeto.SXDisplay.SX502
         {
             set
             {
-                // Values outside 0 to Columns-1 are ignored without an error. Writing exactly up
-                // to the last column therefore leaves Position at its old value.
-                if (value >= 0 && value < _columns)
+                // Values outside 0 to Columns are ignored without an error. Columns means the
+                // line is written up to its last column.
+                if (value >= 0 && value <= _columns)
                 {
                     _position = value;
                 }
@@ -345,8 +345,7 @@ namespace Pelmeto.SXDisplay.SX502
 
             // Insert the array to the string write position.
             Array.Copy( columnPattern, offset, _pixelPattern, writePosition, length );
-            // Position is not advanced when the write ends exactly at the last column, because the
-            // setter rejects a value equal to Columns.
+            // A write ending exactly at the last column sets Position to Columns.
             Position = writePosition + length;
             return true;
         }
