@@ -72,6 +72,11 @@ namespace DispManager.Tests.Pelmeto
                 Assert.Equal(-1, panel.Pixels[0, 15]);
                 Assert.True(panel.Updates > 0);
                 Assert.False(cpu.Paging);
+
+                // A variable insert beyond the variables held so far is padded with blanks.
+                cpu.Command = "$VP4";
+                cpu.Command = "$VEab";
+                Assert.Equal("    ab", cpu.Variables);
             }
         }
 

@@ -137,7 +137,8 @@ namespace Pelmeto.SXDisplay.SX502
             }
             base.AddVirtualDisplay(pixelHeight, pixelWidth, displayMode);
             // start (new) virtual paging timer
-            _virtualPagingTimer.Change(PagingInterval * 1000, PagingInterval * 1000);
+            int periodMs = (PagingInterval < 0) ? System.Threading.Timeout.Infinite : PagingInterval * 1000;
+            _virtualPagingTimer.Change(periodMs, periodMs);
         }
         #endregion
 
@@ -589,13 +590,13 @@ namespace Pelmeto.SXDisplay.SX502
                 // Characters beyond MAX_VARIABLES are dropped, yet the insert still counts as
                 // successful.
                 if (_variableSetPos >= MAX_VARIABLES)
-                    return true;
+                    break;
                 string ch = command.Substring(pos, 1);
                 if (ch != "$")
                 {
                     // Pads so the index exists. For example, a length of 2 and position 4 appends
                     // 3 blanks.
-                    for (int i = 0; (i < (_variableSetPos - sb.Length + 1)); i++)
+                    while (sb.Length <= _variableSetPos)
                     {
                         sb.Append(" ");
                     }
