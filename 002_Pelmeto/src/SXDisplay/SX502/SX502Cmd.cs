@@ -748,7 +748,7 @@ namespace Pelmeto.SXDisplay.SX502 {
 			int colInColIndex = cmd.LastIndexOf(SX502Cmd.color, currentPos);
 			string lastColString = "";
 			while(colInColIndex > -1) {
-				string command = cmd.Substring(colInColIndex, 3);
+				string command = SX502Cmd.GetCommand(ref cmd, colInColIndex, SX502Cmd.colorCmdLength);
 				if(command == SX502Cmd.colorRed
 				   || command == SX502Cmd.colorGreen
 				   || command == SX502Cmd.colorYellow) {
@@ -761,7 +761,7 @@ namespace Pelmeto.SXDisplay.SX502 {
 			int inverIndex = cmd.LastIndexOf(SX502Cmd.invers, currentPos);
 			string lastInvString = "";
 			while(inverIndex > -1) {
-				string command = cmd.Substring(inverIndex, 3);
+				string command = SX502Cmd.GetCommand(ref cmd, inverIndex, SX502Cmd.inversCmdLength);
 				if(command == SX502Cmd.inversRed
 				   || command == SX502Cmd.inversGreen
 				   || command == SX502Cmd.inversYellow) {
@@ -815,7 +815,7 @@ namespace Pelmeto.SXDisplay.SX502 {
 			int index = cmd.LastIndexOf(SX502Cmd.font, currentPos);
 			string lastFontString = "";
 			while(index > -1) {
-				string command = cmd.Substring(index, 3);
+				string command = SX502Cmd.GetCommand(ref cmd, index, SX502Cmd.fontCmdLength);
 				foreach(string searchForCmd in searchCmds) {
 					if(command == searchForCmd) {
 						lastFontString = command;
