@@ -534,9 +534,12 @@ namespace Pelmeto.SXDisplay
         private static void OnDisplayModeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             SXDisp ctrl = o as SXDisp;
-            // Only the mode object changes here; bitmaps follow through the measure pass this
-            // property affects.
+            // LED bitmaps are rebuilt here so the measure pass this property affects uses the new
+            // LED size; the matrix follows in the next render.
             ctrl._dispMode = ctrl.GetDispMode((SXDispMode)e.NewValue);
+            ctrl.CreateDispPixel();
+            ctrl._pixelOffBmp = ctrl.CreatePixelBmp(ctrl.Foreground);
+            ctrl._renderActions |= RenderActions.UpdateMatrixColor;
         }
 
         /// <summary>
@@ -575,6 +578,18 @@ namespace Pelmeto.SXDisplay
             {
                 _matrixBmp = CreateMatrixBmp();
                 CopyBmp(_matrixBmp, _contentBmp);
+
+                for (int x = 0; x < _pixelInfo.DimX; x++)
+                {
+                    for (int y = 0; y < _pixelInfo.DimY; y++)
+                    {
+                        if (_pixelInfo[x, y].color >= 0)
+                        {
+                            _pixelInfo[x, y].dirty = true;
+                            _enablePixelExChanged = true;
+                        }
+                    }
+                }
             }
 
             // All pending actions are cleared at once, including those no branch above handled.
@@ -612,7 +627,10 @@ namespace Pelmeto.SXDisplay
             {
                 // Counts gaps between character groups; for e.g. 120 columns in groups of 6 that
                 // is 19.
-                dim.matrixBmpSize.Width += dispMode.CharSpace * ((LedX/dispMode.CharSpacePos)-1);
+                int charAbstand = ((LedX % dispMode.CharSpacePos) == 0) ?
+                    (LedX/dispMode.CharSpacePos)-1 : (LedX/dispMode.CharSpacePos);
+
+                dim.matrixBmpSize.Width += dispMode.CharSpace * charAbstand;
             }
 
             dim.pixelWidthMatrixBmp = (int)(BMP_DPI * dim.matrixBmpSize.Width * INCH_PER_UNIT);
