@@ -386,7 +386,7 @@ namespace Pelmeto.SXDisplay
 
       ResizeDisplay();
 
-      if (_enablePixelExChanged)
+      if (_enablePixelExChanged || _invalidateVisualForced)
       {
         _enablePixelExChanged = false;
         DrawMatrix(_wrMatrixBmp, false);
@@ -561,7 +561,7 @@ namespace Pelmeto.SXDisplay
       }
       if (dispMode.CharSpacePos > 0)
       {
-        dim.matrixBmpSize.Width += charSpace * (this.LedX / dispMode.CharSpacePos - 1);
+        dim.matrixBmpSize.Width += charSpace * (double)((this.LedX - 1) / dispMode.CharSpacePos);
       }
 
       dim.pixelWidthMatrixBmp = (int)(BMP_DPI * dim.matrixBmpSize.Width * INCH_PER_UNIT);
