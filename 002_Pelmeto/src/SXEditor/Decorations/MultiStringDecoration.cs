@@ -22,8 +22,10 @@ namespace Pelmeto.SXEditor.Decorations
 
             foreach (string str in _strings)
             {
-                // An empty string would never advance this search, so entries are assumed
-                // non-empty.
+                // An empty string would never advance this search, so empty entries are
+                // skipped.
+                if (str == "")
+                    continue;
                 int index = text.IndexOf(str, 0);
                 while (index >= 0)
                 {
