@@ -643,8 +643,10 @@ namespace Pelmeto.SXEditor
 						// to the visible substring, since the formatted text holds only that part.
 						if (range.End > visibleText.Start && range.Start < visibleText.End)
 						{
-							int start = range.Start - visibleText.Start;
-							this._formattedText.SetForegroundBrush(decoration.Brush, start, range.Length);
+							int start = Math.Max(range.Start - visibleText.Start, 0);
+							int length = Math.Min(range.Start - visibleText.Start + range.Length, visibleText.Text.Length) - start;
+							if (length > 0)
+								this._formattedText.SetForegroundBrush(decoration.Brush, start, length);
 						}
 					}
 				}
@@ -669,9 +671,13 @@ namespace Pelmeto.SXEditor
 					{
 						if (range.End > visibleText.Start && range.Start < visibleText.End)
 						{
-							int start = range.Start - visibleText.Start;
-							Geometry geometry = _formattedText.BuildHighlightGeometry(new Point(0, 0), start, range.Length);
-							geometries.Add(geometry);
+							int start = Math.Max(range.Start - visibleText.Start, 0);
+							int length = Math.Min(range.Start - visibleText.Start + range.Length, visibleText.Text.Length) - start;
+							if (length > 0)
+							{
+								Geometry geometry = _formattedText.BuildHighlightGeometry(new Point(0, 0), start, length);
+								geometries.Add(geometry);
+							}
 						}
 					}
 
@@ -782,9 +788,10 @@ namespace Pelmeto.SXEditor
 		{
 			int start = GetCharacterIndexFromLineIndex(GetLineIndexFromCharacterIndex(this.CaretIndex));
 			int translate;
-			// At the start of a line the caret steps two characters back, over the "\r\n" pair, so
-			// it never lands between carriage return and line feed.
-			if (this.CaretIndex == start)
+			// At the start of a line that follows "\r\n" the caret steps two characters back, over
+			// the pair, so it never lands between carriage return and line feed.
+			if (this.CaretIndex == start && this.CaretIndex >= 2 &&
+				this.Text.Substring(this.CaretIndex - 2, 2) == "\r\n")
 			{
 				translate = 2;
 			}
@@ -916,9 +923,9 @@ namespace Pelmeto.SXEditor
 			int lineStart = GetCharacterIndexFromLineIndex(lineIndex);
 			int lineLength = GetLineLength(lineIndex);
 
-			// Every line but the last ends in "\r\n", so two characters are dropped to keep the
-			// caret in front of the line break; the last line has none.
-			if (lineIndex != LineCount - 1)
+			// A line that ends in "\r\n" has two characters dropped to keep the caret in front
+			// of the line break; wrapped lines and the last line have none.
+			if (GetLineText(lineIndex).EndsWith("\r\n", StringComparison.Ordinal))
 				lineLength -= 2;
 
 			if (caretPos < lineLength)
