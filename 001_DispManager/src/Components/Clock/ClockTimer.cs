@@ -179,9 +179,7 @@ namespace DispManager.Components.Clock
             }
             catch(Exception e)
             {
-                // Handlers run on a thread-pool thread; an exception rethrown here is unhandled
-                // there and ends the process.
-                throw e;
+                System.Diagnostics.Trace.TraceError(e.ToString());
             }
         }
 

@@ -174,9 +174,7 @@ namespace DispManager.Components.OnlineTextTimer
                 }
                 catch (Exception e)
                 {
-                    // Rethrowing with throw e resets the stack trace, and an exception on a timer
-                    // thread ends the process.
-                    throw e;
+                    System.Diagnostics.Trace.TraceError(e.ToString());
                 }
             }
         }

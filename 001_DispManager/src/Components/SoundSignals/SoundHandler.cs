@@ -84,7 +84,7 @@ namespace DispManager.Components.SoundSignals
     }
 
     /// <summary>
-    /// Runs on a thread pool thread. An exception escaping from here ends the process.
+    /// Runs on a thread pool thread; a handler's exception is logged, as it would end the process.
     /// </summary>
     private void ThreadTimerTick(object state)
     {
@@ -95,7 +95,7 @@ namespace DispManager.Components.SoundSignals
       }
       catch (Exception ex)
       {
-        throw ex;
+        System.Diagnostics.Trace.TraceError(ex.ToString());
       }
     }
 
