@@ -100,9 +100,9 @@ namespace DispManager.Communication
                 {
                     if (item.Client == client)
                     {
-                        foreach (int num in item.ComChannelKeys)
+                        foreach (int key in item.ComChannelKeys)
                         {
-                            if (num == comChannelKey)
+                            if (key == comChannelKey)
                             {
                                 list.Add(item);
                                 break;
@@ -110,9 +110,9 @@ namespace DispManager.Communication
                         }
                     }
                 }
-                foreach (RequestItem item2 in list)
+                foreach (RequestItem request in list)
                 {
-                    this._requestQueue.Remove(item2);
+                    this._requestQueue.Remove(request);
                 }
             }
             return (list.Count != 0);
@@ -151,11 +151,11 @@ namespace DispManager.Communication
             bool connected = comChannel.Connect();
             foreach (KeyValuePair<IComChannelClient, Dictionary<int, ComJobDispatcher>> pair in this._comClient)
             {
-                foreach (KeyValuePair<int, ComJobDispatcher> pair2 in pair.Value)
+                foreach (KeyValuePair<int, ComJobDispatcher> keyDispatcher in pair.Value)
                 {
-                    if (pair2.Value.ComChannel == comChannel)
+                    if (keyDispatcher.Value.ComChannel == comChannel)
                     {
-                        pair.Key.HandleConnectionStateChanged(connected, pair2.Key);
+                        pair.Key.HandleConnectionStateChanged(connected, keyDispatcher.Key);
                     }
                 }
             }
@@ -181,11 +181,11 @@ namespace DispManager.Communication
             bool connected = comChannel.ComChannel.Connect();
             client.HandleConnectionStateChanged(connected, comChannelKey);
             IComChannelClient[] relatedClients = this.GetRelatedClients(client, comChannelKey);
-            foreach (IComChannelClient client2 in relatedClients)
+            foreach (IComChannelClient relatedClient in relatedClients)
             {
-                foreach (int key in this.GetClientKeys(client2, comChannel))
+                foreach (int key in this.GetClientKeys(relatedClient, comChannel))
                 {
-                    client2.HandleConnectionStateChanged(connected, key);
+                    relatedClient.HandleConnectionStateChanged(connected, key);
                 }
             }
             return connected;
@@ -241,19 +241,19 @@ namespace DispManager.Communication
             }
             else
             {
-                ComJobDispatcher dispatcher2 = this.GetComChannel(client, comChannelKey);
-                bool flag = false;
-                foreach (IComChannelClient client2 in relatedClients)
+                ComJobDispatcher comChannel = this.GetComChannel(client, comChannelKey);
+                bool otherConnected = false;
+                foreach (IComChannelClient relatedClient in relatedClients)
                 {
-                    if (Array.Exists(this.GetClientKeys(client2, dispatcher2), client2.IsConnected))
+                    if (Array.Exists(this.GetClientKeys(relatedClient, comChannel), relatedClient.IsConnected))
                     {
-                        flag = true;
+                        otherConnected = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!otherConnected)
                 {
-                    dispatcher2.ComChannel.Disconnect();
+                    comChannel.ComChannel.Disconnect();
                 }
             }
             client.HandleConnectionStateChanged(false, comChannelKey);
@@ -273,11 +273,11 @@ namespace DispManager.Communication
             comChannel.ComChannel.Disconnect();
             client.HandleConnectionStateChanged(false, comChannelKey);
             IComChannelClient[] relatedClients = this.GetRelatedClients(client, comChannelKey);
-            foreach (IComChannelClient client2 in relatedClients)
+            foreach (IComChannelClient relatedClient in relatedClients)
             {
-                foreach (int key in this.GetClientKeys(client2, comChannel))
+                foreach (int key in this.GetClientKeys(relatedClient, comChannel))
                 {
-                    client2.HandleConnectionStateChanged(false, key);
+                    relatedClient.HandleConnectionStateChanged(false, key);
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace DispManager.Communication
         private void ReleaseBusyDispatcher(IComChannelClient client, ComJobDispatcher comJobDispatcher)
         {
             RequestItem requestItem = null;
-            bool flag = false;
+            bool granted = false;
             ComJobDispatcher[] comChannels = null;
             lock (this._syncComChannelRequest)
             {
@@ -302,9 +302,9 @@ namespace DispManager.Communication
                     return;
                 }
                 this._busyComJobDispatcher.Remove(comJobDispatcher);
-                flag = this.GetNextRequestItem(out requestItem, out comChannels);
+                granted = this.GetNextRequestItem(out requestItem, out comChannels);
             }
-            if (flag)
+            if (granted)
             {
                 RequestedComChannelThreadInfo stateInfo = new RequestedComChannelThreadInfo(requestItem.Client, requestItem.ComChannelKeys, comChannels);
                 // The waiting client is called on a thread-pool thread, outside the lock, so its
@@ -370,22 +370,22 @@ namespace DispManager.Communication
                 throw new ArgumentNullException("comChannel");
             }
             List<IComChannelClient> list = new List<IComChannelClient>();
-            List<int> list2 = new List<int>();
+            List<int> keys = new List<int>();
             foreach (KeyValuePair<IComChannelClient, Dictionary<int, ComJobDispatcher>> pair in this._comClient)
             {
-                foreach (KeyValuePair<int, ComJobDispatcher> pair2 in pair.Value)
+                foreach (KeyValuePair<int, ComJobDispatcher> keyDispatcher in pair.Value)
                 {
                     // Only the first key of each client for this channel is reported, even if the
                     // client registered it under several keys.
-                    if (pair2.Value.ComChannel == comChannel)
+                    if (keyDispatcher.Value.ComChannel == comChannel)
                     {
                         list.Add(pair.Key);
-                        list2.Add(pair2.Key);
+                        keys.Add(keyDispatcher.Key);
                         break;
                     }
                 }
             }
-            comChannelKeys = list2.ToArray();
+            comChannelKeys = keys.ToArray();
             return list.ToArray();
         }
 
@@ -414,9 +414,9 @@ namespace DispManager.Communication
             {
                 if (pair.Key != client)
                 {
-                    foreach (KeyValuePair<int, ComJobDispatcher> pair2 in pair.Value)
+                    foreach (KeyValuePair<int, ComJobDispatcher> keyDispatcher in pair.Value)
                     {
-                        if (pair2.Value == dispatcher)
+                        if (keyDispatcher.Value == dispatcher)
                         {
                             list.Add(pair.Key);
                             break;
@@ -585,15 +585,15 @@ namespace DispManager.Communication
                 throw new ArgumentNullException("comJobDispatcher");
             }
             RequestItem requestItem = null;
-            bool flag = false;
+            bool granted = false;
             ComJobDispatcher[] comChannels = null;
             lock (this._syncComChannelRequest)
             {
                 comJobDispatcher.ClearJobList();
                 this._busyComJobDispatcher.Remove(comJobDispatcher);
-                flag = this.GetNextRequestItem(out requestItem, out comChannels);
+                granted = this.GetNextRequestItem(out requestItem, out comChannels);
             }
-            if (flag)
+            if (granted)
             {
                 RequestedComChannelThreadInfo stateInfo = new RequestedComChannelThreadInfo(requestItem.Client, requestItem.ComChannelKeys, comChannels);
                 ThreadPool.QueueUserWorkItem(new WaitCallback(this.HandleRequestedComChannelThread), stateInfo);
