@@ -362,10 +362,10 @@ namespace DispManager.Communication {
     /// access to the receive list.
     /// </summary>
     private void AddRxData(byte[] buffer, int count) {
-      bool _raised = false;
+      bool lockTaken = false;
 
       try {
-        Monitor.Enter(_syncRxData, ref _raised);
+        Monitor.Enter(_syncRxData, ref lockTaken);
         // copy received data
         byte[] data = new byte[count];
         // Copies only the bytes actually received; the shared receive buffer is overwritten by the
@@ -373,7 +373,7 @@ namespace DispManager.Communication {
         Array.Copy(buffer, data, count);
         _rxData.AddRange(data);
       } finally {
-        if (_raised) {
+        if (lockTaken) {
           Monitor.Exit(_syncRxData);
         }
       }
@@ -381,12 +381,12 @@ namespace DispManager.Communication {
 
 
     private void ClearRxData() {
-      bool _raised = false;
+      bool lockTaken = false;
       try {
-        Monitor.Enter(_syncRxData, ref _raised);
+        Monitor.Enter(_syncRxData, ref lockTaken);
         _rxData.Clear();
       } finally {
-        if (_raised) {
+        if (lockTaken) {
           Monitor.Exit(_syncRxData);
         }
       }
@@ -395,17 +395,17 @@ namespace DispManager.Communication {
 
     private byte[] ReadRxData() {
       byte[] data;
-      bool _raised = false;
+      bool lockTaken = false;
 
       try {
-        Monitor.Enter(_syncRxData, ref _raised);
+        Monitor.Enter(_syncRxData, ref lockTaken);
         // copy received data
         data = _rxData.ToArray();
         _rxData.Clear();
         // provide received data to the caller
         return data;
       } finally {
-        if (_raised) {
+        if (lockTaken) {
           Monitor.Exit(_syncRxData);
         }
       }
