@@ -457,17 +457,7 @@ namespace DispManager.Communication
             _modemResponseEvent.Reset();
             _serialCom.ClearReadBuffer();
             _serialCom.TransmitAsync(txData,0,txData.Length);
-            WaitHandle[] waitH = {_toutEvent, _modemResponseEvent};
-            int index;
-            do
-            {
-                SetTimeOut(ModemResponseTimeout);
-                index = WaitHandle.WaitAny(waitH);
-                _modemResponseEvent.Reset();
-            } while (index != 0 && !RxLineReceived());
-            this.ResetTimeOut();
-            // Index 0 is _toutEvent, so false means no complete line arrived within ModemResponseTimeout.
-            return (index == 0)? false : true;
+            return WaitModemLine(ModemResponseTimeout);
         }
 
         string GetModemResponse(byte[] rxData, out bool rxEcho)
@@ -500,15 +490,24 @@ namespace DispManager.Communication
 
         bool WaitModemConnect()
         {
+            return WaitModemLine(ConnectTimeout);
+        }
+
+        /// <summary>
+        /// Each received chunk disarms the timer, so it is armed again for every wait.
+        /// </summary>
+        bool WaitModemLine(int timeout)
+        {
             WaitHandle[] waitH = {_toutEvent, _modemResponseEvent};
             int index;
             do
             {
-                SetTimeOut(ConnectTimeout);
+                SetTimeOut(timeout);
                 index = WaitHandle.WaitAny(waitH);
                 _modemResponseEvent.Reset();
             } while (index != 0 && !RxLineReceived());
             this.ResetTimeOut();
+            // Index 0 is _toutEvent, so false means no complete line arrived within the timeout.
             return (index == 0)? false : true;
         }
 
