@@ -228,12 +228,7 @@ namespace DispManager.Communication.WcfGeneralDispDataClient.Specific
             if (_connecting) return;
 
             _connectSync = false;
-            _connecting = true;
-            _connectCount++;
-
-            _proxy.MaxReceivedMessageSize = MaxReceivedMessageSize;
-
-            _proxy.EnterSessionAsync(ClientInfo);
+            EnterSessionAsync();
         }
 
         public bool Connect(out string error)
@@ -253,10 +248,7 @@ namespace DispManager.Communication.WcfGeneralDispDataClient.Specific
             _connectSync = true;
 
             // Trigger asynchronous connecting
-            _connecting = true;
-            _connectCount++;
-            _proxy.MaxReceivedMessageSize = MaxReceivedMessageSize;
-            _proxy.EnterSessionAsync(ClientInfo);
+            EnterSessionAsync();
 
             // Wait here until connected
             _connectDone.WaitOne();
@@ -287,6 +279,20 @@ namespace DispManager.Communication.WcfGeneralDispDataClient.Specific
         }
 
         #endregion Public
+
+        /// <summary>
+        /// Starts one session attempt; _connectSync must be set before, since a quick failure may
+        /// be handled at once.
+        /// </summary>
+        private void EnterSessionAsync()
+        {
+            _connecting = true;
+            _connectCount++;
+
+            _proxy.MaxReceivedMessageSize = MaxReceivedMessageSize;
+
+            _proxy.EnterSessionAsync(ClientInfo);
+        }
 
         #region Protected
 
