@@ -481,18 +481,14 @@ namespace DispManager.Components
 
         public void StoreDisplays()
         {
-            DisplayInfoStorage displayInfoStorage = new DisplayInfoStorage();
-           
             List<DispManagerDoc> dispManDocs = _dockManager.GetMyDocuments<DispManagerDoc>();
             foreach (DispManagerDoc doc in dispManDocs)
             {
                 DisplayDoc displayDoc = doc as DisplayDoc;
                 // Every display is saved back to the path it was loaded from.
-                if (displayDoc != null && displayInfoStorage.Store(displayDoc.DisplayInfo.FullFileName, displayDoc.DisplayInfo) == false)
-                    MessageBox.Show(string.Format(_res.GetString("msgErrStoreFile"), displayDoc.DisplayInfo.FullFileName),
-                        App.Resx.GetString("appName"),
-                        MessageBoxButton.OK,
-                        MessageBoxImage.Error);
+                // A file that cannot be written is reported.
+                if (displayDoc != null)
+                    StoreDisplayInfo(displayDoc.DisplayInfo.FullFileName, displayDoc.DisplayInfo);
             }
         }
 
