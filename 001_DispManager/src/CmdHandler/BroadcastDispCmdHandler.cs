@@ -75,8 +75,8 @@ namespace DispManager.CmdHandler
                     col.DisplayInfo.GetBroadcastDispIds().Clear();
                     col.DisplayInfo.GetBroadcastDispIds().AddRange(col.BroadcastDispIDs);
                     col.BroadcastClient.ClearBroadcast();
-                    // Every open broadcast display is attached to each client, not only the
-                    // selected IDs.
+                    // Every open broadcast display is offered to each client; AddBroadcast takes
+                    // only those whose IDs were selected above.
                     foreach (DisplayDoc doc in docs)
                     {
                         IBroadcastDisplay displayDoc = doc as IBroadcastDisplay;

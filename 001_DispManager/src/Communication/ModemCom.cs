@@ -542,9 +542,14 @@ namespace DispManager.Communication
             // The state is set to Idle first, so the modem's replies to the hang-up are not passed
             // on as Eot or connected data.
             this.State = ModemState.Idle;
-            // The string sent is "+++ATH0\r\n" in one write. The 1 second sleep gives the modem
-            // time to act before the port is closed by the caller.
-            string cmd = ModemCom.ModemEsc + ModemCom.AtCmd + ModemCom.HangUpCmd + ModemCom.CmdSuffix;
+            // "+++" goes out alone with a second of silence before and after it (the modem's guard
+            // time), or an online modem takes it as data; then "ATH0\r\n". The last 1 second sleep
+            // gives the modem time to act before the port is closed by the caller.
+            byte[] escData = Encoding.ASCII.GetBytes(ModemCom.ModemEsc);
+            System.Threading.Thread.Sleep(1000);
+            _serialCom.TransmitAsync(escData, 0, escData.Length);
+            System.Threading.Thread.Sleep(1000);
+            string cmd = ModemCom.AtCmd + ModemCom.HangUpCmd + ModemCom.CmdSuffix;
             byte[] txData = Encoding.ASCII.GetBytes(cmd);
             _serialCom.TransmitAsync(txData,0,txData.Length);
             System.Threading.Thread.Sleep(1000);

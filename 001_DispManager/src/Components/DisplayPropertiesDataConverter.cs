@@ -68,13 +68,13 @@ namespace DispManager.Components
             // StopBits
             comTabData.StopBitsRange.Add(new StopBitsName()
             {
-                Value = System.IO.Ports.StopBits.None,
-                Name = "None"
+                Value = System.IO.Ports.StopBits.One,
+                Name = "1"
             });
             comTabData.StopBitsRange.Add(new StopBitsName()
             {
-                Value = System.IO.Ports.StopBits.One,
-                Name = "1"
+                Value = System.IO.Ports.StopBits.OnePointFive,
+                Name = "1.5"
             });
             comTabData.StopBitsRange.Add(new StopBitsName()
             {

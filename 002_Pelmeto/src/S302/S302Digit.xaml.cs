@@ -131,9 +131,7 @@ namespace Pelmeto.S302
             set
             {
                 _offOpacity = value;
-                // Assigning DigitValue to itself redraws only when AutoEnable is on, and then it
-                // also sets Enable to true.
-                DigitValue = DigitValue;
+                UpdateDigit();
             }
             get
             {
@@ -149,7 +147,7 @@ namespace Pelmeto.S302
             set
             {
                 _onOpacity = value;
-                DigitValue = DigitValue;
+                UpdateDigit();
             }
             get
             {

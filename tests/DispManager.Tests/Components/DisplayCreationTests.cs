@@ -55,6 +55,10 @@ namespace DispManager.Tests.Components
             Assert.Equal(IOMode.Serial, info.ComInfo.IOMode);
             Assert.Equal("COM3", info.SerialComInfo.Port);
             Assert.Equal(19200, info.SerialComInfo.BaudRate);
+            // each stop bits choice of the properties dialog is one that the serial port takes
+            using (var port = new System.IO.Ports.SerialPort())
+                foreach (var stopBits in new DisplayPropertiesDataConverter().ToDisplayProperties(info).ComTabData.StopBitsRange)
+                    port.StopBits = stopBits.Value;
 
             data.ModeCom = false;
             Assert.Throws<InvalidOperationException>(() => new DispWizardDataConverter().Convert(data));

@@ -17,6 +17,13 @@ namespace DispManager.Tests.IO
         [Fact]
         public void StartRunsInitListThenPollsCountersAndLatches()
         {
+            // an unchanged count keeps a change that an earlier reply flagged
+            var module = new ETModule7050(12, 6);
+            module.SetCounterValues(new uint[] { 1 }, 0);
+            module.SetWDTEventCount(0);
+            module.SetBootCount(0);
+            Assert.True(module.DataChanged);
+
             using (var peer = new Et7050Peer())
             {
                 peer.InputRegs[0x10] = 7; peer.InputRegs[0x11] = 1;   // counter 0, low word first

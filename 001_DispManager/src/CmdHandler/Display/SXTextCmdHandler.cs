@@ -324,25 +324,23 @@ namespace DispManager.CmdHandler.Display
 
          if (SXTextDisplay.Mode == DispManager.Components.Storage.TextMode.onlineText) // Einfacher Text
          {
-            // The file name is taken over before the read, so after a failed load a later Save
-            // writes to this file.
-            SXTextDisplay.OnlineTextFile = fileName;
             ok = _textLoader.LoadSingleText(fileName);
 
-            // The display text is replaced only on success, so a failed load leaves the current
-            // text as it is.
+            // The display text and file name are replaced only on success, so a failed load leaves
+            // the current text as it is and a later Save does not write into the failed file.
             if (ok)
             {
+               SXTextDisplay.OnlineTextFile = fileName;
                SXTextDisplay.OnlineText = _textLoader.SingleText;
             }
          }
          else if (SXTextDisplay.Mode == DispManager.Components.Storage.TextMode.fixedText) // Multi-Text
          {
-            SXTextDisplay.FixTextFile = fileName;
             ok = _textLoader.LoadMultiText(fileName);
 
             if (ok)
             {
+               SXTextDisplay.FixTextFile = fileName;
                SXTextDisplay.FixText = _textLoader.MultiText;
             }
          }

@@ -8,7 +8,7 @@ namespace DispManager.Communication.TcpSubConnection
 {
     /// <summary>
     /// Sends buffers over a TCP channel, queueing them while it is disconnected or busy. One queued
-    /// item goes out per successful end-of-transmission.
+    /// item goes out per end-of-transmission while connected.
     /// </summary>
     class RawTcpSender
     {
@@ -203,9 +203,9 @@ namespace DispManager.Communication.TcpSubConnection
 
         void HandleEot(object sender, ComChannelEotResultEventArgs e)
         {
-            // A failed transmission does not advance the queue. The remaining items wait for the
-            // next successful EOT or a reconnect.
-            if (!e.Result)
+            // A failed transmission on a lost connection does not advance the queue. The remaining
+            // items wait for the reconnect; while the connection stays open they go on at once.
+            if (!e.Result && !_tcpComChannel.IsConnected)
             {
                 // error handling, nothing to do here
                 return;

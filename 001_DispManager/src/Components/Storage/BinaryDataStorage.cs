@@ -159,7 +159,7 @@ namespace DispManager.Components.Storage
 
     /// <summary>
     /// Arrays and generics are allowed only when their element and argument types are allowed too.
-    /// Delegates are never allowed.
+    /// Delegates are never allowed; enums, plain values such as the serial port's StopBits, always are.
     /// </summary>
     private static bool IsAllowed(Type type)
     {
@@ -172,7 +172,7 @@ namespace DispManager.Components.Storage
       if (typeof(Delegate).IsAssignableFrom(type))
         return false;
 
-      if (type.Assembly == typeof(StorageTypeBinder).Assembly)
+      if (type.IsEnum || type.Assembly == typeof(StorageTypeBinder).Assembly)
         return true;
 
       // Only System and System.Collections.Generic types from the core library pass, which covers

@@ -73,6 +73,8 @@ namespace DispManager.Components.Storage
                 using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     BinaryFormatter formatter = new BinaryFormatter();
+                    // only allow the types of the stored display
+                    formatter.Binder = new StorageTypeBinder();
                     string version = (string)formatter.Deserialize(stream);
                     dispInfo = (DisplayInfo)formatter.Deserialize(stream);
 

@@ -66,12 +66,16 @@ namespace DispManager.Components.Storage
     }
 
     /// <summary>
-    /// A successful load replaces the whole dictionary. A failed load leaves _days as null, because
-    /// Load always assigns its out parameter.
+    /// A successful load replaces the whole dictionary. A failed load keeps it as it was.
     /// </summary>
     public bool Load()
     {
-      return _storage.Load(out _days);
+      Dictionary<DayOfWeek, ShiftData[]> days;
+      if (!_storage.Load(out days))
+        return false;
+
+      _days = days;
+      return true;
     }
     #endregion
   }

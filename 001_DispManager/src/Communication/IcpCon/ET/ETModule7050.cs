@@ -280,20 +280,23 @@ namespace DispManager.Communication.IcpCon.ET {
         #region Single level
 
         /// <summary>
-        /// Unlike the array setters this overwrites DataChanged, so an unchanged count clears a
-        /// change flagged earlier.
+        /// Like the array setters, a new count sets DataChanged and an unchanged one leaves it.
         /// </summary>
         public void SetWDTEventCount(ushort count) {
-            DataChanged = !(count == _wdtEventCount);
+            if (count != _wdtEventCount) {
+                DataChanged = true;
+            }
 
             _wdtEventCount = count;
         }
 
         /// <summary>
-        /// Same as SetWDTEventCount: an unchanged count sets DataChanged to false.
+        /// Same as SetWDTEventCount: an unchanged count leaves DataChanged as it is.
         /// </summary>
         public void SetBootCount(ushort count) {
-            DataChanged = !(count == _bootCount);
+            if (count != _bootCount) {
+                DataChanged = true;
+            }
 
             _bootCount = count;
         }
